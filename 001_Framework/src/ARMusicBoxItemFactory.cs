@@ -83,7 +83,7 @@ public class ARMusicBoxItemFactory : Framework.Singleton<ARMusicBoxItemFactory> 
         if (Box != null) {
             // Rebuilding destroys the old Box and everything under it at once, including placed
             // objects; Objects is not cleared and may then refer to a destroyed transform.
-            DestroyImmediate(Box.gameObject); }
+            Object.DestroyImmediate(Box.gameObject); }
 
         GameObject _Box = new GameObject("Box");
 

@@ -1,4 +1,5 @@
 using System.Collections;
+using Framework;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
@@ -356,7 +357,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         // worldPositionStays is false, so the local position and scale set above are kept relative
         // to the AR parent rather than converted.
         ARMusicBoxItemFactory.Ins.Box.SetParent(this.aRParentPrefab.transform, false);
-        ARMusicBoxItemFactory.Ins.Platform.gameObject.AddComponent<ARMusicTraslate>();
+        ARMusicBoxItemFactory.Ins.Platform.gameObject.AddComponent<ARVituralMusicBoxTraslate>();
     }
 
     #region 设置背景音

@@ -6,7 +6,6 @@ using UnityEngine.Networking;
 using System;
 using UnityEngine.SceneManagement;
 
-using UIExtention;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.AddressableAssets;
 

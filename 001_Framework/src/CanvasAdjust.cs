@@ -1,5 +1,4 @@
 using Lean.Common;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 

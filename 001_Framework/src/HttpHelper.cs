@@ -14,6 +14,7 @@ public class NetRes
 /// </summary>
 public class HttpHelper : MonoBehaviour
 {
+    public static HttpHelper Ins { get { return Framework.Single<HttpHelper, Framework.ScriptMGCreator<HttpHelper>>.Ins; } }
     public void Post(string url, WWWForm form,OnNetRes onRes)
     {
         StartCoroutine(_Post("http://api.musicbox.example/box/" + url, form, onRes));

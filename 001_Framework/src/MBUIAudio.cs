@@ -91,8 +91,8 @@ public class MBUIAudio : MonoBehaviour
     /// </summary>
     public void initPanel()
     {
-        List<AudioConfig> bgmlist = MyFramework.Instance.AudioConfigCtl.GetListBySort("BGM");
-        List<AudioConfig> audiolist = MyFramework.Instance.AudioConfigCtl.GetListBySort("Audio");
+        List<AudioConfig> bgmlist = Controller.Ins.AudioConfigCtl.GetListBySort("BGM");
+        List<AudioConfig> audiolist = Controller.Ins.AudioConfigCtl.GetListBySort("Audio");
         for (int i = 0; i < bgmlist.Count; i++)
         {
             GameObject _item = Instantiate(Resources.Load("Prefabs/bgmItem") as GameObject);
@@ -208,7 +208,7 @@ public class MBUIAudio : MonoBehaviour
         if (EditorMG.Self._used_BGM != null)
         {
             StopBGM();
-            AudioConfig item = MyFramework.Instance.AudioConfigCtl.GetConfigByID(EditorMG.Self._used_Music.BGM);
+            AudioConfig item = Controller.Ins.AudioConfigCtl.GetConfigByID(EditorMG.Self._used_Music.BGM);
             if (item != null)
             {
                 EditorMG.Self._used_BGM.LoadAudioByName(item.FileName, 1, true);
@@ -267,7 +267,7 @@ public class MBUIAudio : MonoBehaviour
             string id = EditorMG.Self._used_Music.MixAudios[i].ID;
             // A volume that cannot be parsed becomes 0, so that sound plays silently.
             float.TryParse(EditorMG.Self._used_Music.MixAudios[i].Volumn, out float vv);
-            AudioConfig item = MyFramework.Instance.AudioConfigCtl.GetConfigByID(id);
+            AudioConfig item = Controller.Ins.AudioConfigCtl.GetConfigByID(id);
             if (item != null)
             {
                 SetAudio(item, vv, isloop);

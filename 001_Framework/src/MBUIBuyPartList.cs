@@ -61,7 +61,7 @@ public class MBUIBuyPartList : MonoBehaviour
             for (int i = 0; i < bus.buyList.Count; i++)
             {
                 GameObject _gameobj = Instantiate(_item);
-                ItemConfig itemConfig = MyFramework.Instance.ItemConfigCtl.GetConfigByID(bus.buyList[i].itemId.ToString());
+                ItemConfig itemConfig = Controller.Ins.ItemConfigCtl.GetConfigByID(bus.buyList[i].itemId.ToString());
                 // Items with no local config are skipped, yet the object made for them is left
                 // without a parent.
                 if (itemConfig != null)

@@ -9,6 +9,9 @@ using UnityEngine.UI;
 /// </summary>
 public class PopUpUtil : MonoBehaviour
 {
+    // The one PopUpUtil, kept on "MG" across scene loads, under both names the callers use.
+    public static PopUpUtil Ins { get { return Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins; } }
+    public static PopUpUtil Instance { get { return Ins; } }
 
     /// <summary>
     /// Reuses one child named "Loading" under the canvas, creating it on first use; the text is

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the chosen music changes, so the audio items refresh.
+/// </summary>
+public delegate void UpdateAudio();
