@@ -216,6 +216,11 @@ namespace UnityEngine
             foreach (Coroutine c in m_Coroutines.ToArray())
                 if (c.m_Stack.Contains(routine)) StopCoroutine(c);
         }
+        public void StopCoroutine(string methodName)
+        {
+            foreach (Coroutine c in m_Coroutines.ToArray())
+                if (c.m_Stack.ToArray()[c.m_Stack.Count - 1].GetType().Name.Contains("<" + methodName + ">")) StopCoroutine(c);
+        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in m_Coroutines) c.m_Done = true;

@@ -82,6 +82,16 @@ namespace UnityEngine
         public static string version { get { return "1.0"; } }
         public static event Action<string, string, LogType> logMessageReceived;
         internal static void Log(string message, string stack, LogType type) { logMessageReceived?.Invoke(message, stack, type); }
+        static readonly System.Collections.Generic.HashSet<UserAuthorization> s_Authorized = new System.Collections.Generic.HashSet<UserAuthorization>();
+        /// <summary>The device's user grants what is asked.</summary>
+        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
+        {
+            s_Authorized.Add(mode);
+            var op = new AsyncOperation();
+            op.FinishNow();
+            return op;
+        }
+        public static bool HasUserAuthorization(UserAuthorization mode) { return s_Authorized.Contains(mode); }
         public static void Quit() { }
         public static void OpenURL(string url) { }
     }
