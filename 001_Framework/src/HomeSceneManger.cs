@@ -166,7 +166,7 @@ public class HomeSceneManger : MonoBehaviour
     {
         nb.Resume("");
         ARVituralManager.ShowType = 1;
-        SceneManager.LoadScene("ARShowScene");
+        SceneManager.LoadScene("ARVituralScene");
     }
     public void LoadScene()
     {
