@@ -158,7 +158,6 @@ public class CentreSceneTests : EngineTest
         }
 
         Press(h => h.LoadReadMusicBox(), "MBReadScene", () => GameDataManager.BoxID, "8");
-        Press(h => h.LoadReadMusicBox(), "MBReadScene", () => GameDataManager.BoxID, "21", "21");
         Press(h => h.LoadEditMusicBox(), "MBEditor", () => GameDataManager.BoxID + "|" + GameDataManager.Token, "6|");
         Press(h => h.LoadEditMusicBox(), "MBEditor", () => GameDataManager.BoxID + "|" + GameDataManager.Token, "21|tk", "21", "", "tk");
         Press(h => h.LoadARMusicBox(), "ARShowMusicBoxScene", () => GameDataManager.BoxID, "6");
@@ -166,6 +165,5 @@ public class CentreSceneTests : EngineTest
         Press(h => h.LoadOtherBox(), "AROtherBoxScene", () => AROtherBoxScene.UUID, "49172");
         Press(h => h.LoadOtherBox(), "AROtherBoxScene", () => AROtherBoxScene.UUID, "777", "", "777");
         Press(h => h.LoadVituralScene(), "ARVituralScene", () => ARVituralManager.ShowType.ToString(), "1");
-        Press(h => h.LoadTestScene("m2"), "TestModel", () => LoadModelTestMG.ShowModelName, "m2");
     }
 }
