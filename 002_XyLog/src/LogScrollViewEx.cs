@@ -259,9 +259,9 @@ public class LogScrollViewEx : ScrollRect
             TemText.text = StrName;
 
             Item = Obj.AddComponent<LogScrollViewItem>();
-            Item.ItemIndex = _ItemIndex;
-            Item.DataIndex = _ItemIndex;
         }
+        Item.ItemIndex = _ItemIndex;
+        Item.DataIndex = _ItemIndex;
         Item.name = StrName;
         #endregion
 
