@@ -62,7 +62,7 @@ namespace UnityEngine
         static readonly Assembly s_Engine = typeof(Object).Assembly;
 
         /// <summary>Copies the fields Unity would serialize (and the stand-in's own state) from one component to its copy.</summary>
-        internal static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
+        internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
             {
@@ -94,12 +94,20 @@ namespace UnityEngine
             if (v is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type et = type.GetGenericArguments()[0];
+                if (typeof(Delegate).IsAssignableFrom(et)) return false;
                 var n = (IList)Activator.CreateInstance(type);
                 foreach (object item in list) { TryCopy(item, et, map, out object e); n.Add(e); }
                 result = n;
                 return true;
             }
-            // Other references (events, caches) keep the fresh copy's own value.
+            if (v.GetType().IsSerializable && v.GetType().Assembly != typeof(object).Assembly)
+            {
+                // A serializable class (a filter, an event) is copied as Unity serializes it.
+                result = Activator.CreateInstance(v.GetType(), true);
+                CopyFields(v, result, map);
+                return true;
+            }
+            // Other references (caches) keep the fresh copy's own value.
             return false;
         }
     }
