@@ -534,8 +534,8 @@ public class MusicBoxReadMG : MonoBehaviour
     }
 
     /// <summary>
-    /// All tracks start together only once successes reach the configured count. For example, with
-    /// 3 entries the third success calls Play on every source, so layered tracks begin in sync.
+    /// All tracks start together only once every track has reported (loaded or failed). For example,
+    /// with 3 entries the third report calls Play on every source, so layered tracks begin in sync.
     /// </summary>
     private void AuidoOnLoadSuccess()
     {
@@ -556,9 +556,9 @@ public class MusicBoxReadMG : MonoBehaviour
     private void AuidoOnLoadFailed()
     {
         TraceLog.Instance.Log("[MusicBoxReadMG] SetMixAudio AuidoOnLoadFailed", LogLevel.Error, true);
+        LoadMixAudioCount++;
 
-        // A failure does not increment the counter, so this only plays if the successes have
-        // already reached the total.
+        // A failure is counted like a success, so one failed track does not hold back the others.
         if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)

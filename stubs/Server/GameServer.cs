@@ -33,6 +33,8 @@ namespace StandIn.Server
         public readonly List<Received> Requests = new();
         /// <summary>What the stats server was sent.</summary>
         public readonly List<Received> Stats = new();
+        /// <summary>Clips the audio CDN lacks (file names under /sv/, answered 404); a test may add some.</summary>
+        public readonly HashSet<string> MissingClips = new();
 
         public string BaseUrl { get; private set; }
 
@@ -130,6 +132,7 @@ namespace StandIn.Server
                 return Boxes.TryGetValue(form["BoxID"] ?? "", out var detail)
                     ? Json(new { ErrorCode = "0", Detail = detail })
                     : Json(new { ErrorCode = "1", ErrorDes = "unknown box" });
+            if (path.StartsWith("/sv/") && MissingClips.Contains(path.Substring(4))) { status = 404; return Array.Empty<byte>(); }
             if (path.StartsWith("/sv/")) return SilentWav();
             if (path.StartsWith("/image/default/") || path.StartsWith("/video/app/")) return BlankPng();
             if (path.Contains("licen", StringComparison.OrdinalIgnoreCase) || path.Contains("lisence", StringComparison.OrdinalIgnoreCase))

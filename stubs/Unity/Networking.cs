@@ -97,7 +97,14 @@ namespace UnityEngine.Networking
             {
                 try
                 {
-                    using (HttpRequestMessage msg = Message())
+                    if (new Uri(url).IsFile)
+                    {
+                        // A file:// URL is read from this machine, as Unity reads it from the device.
+                        byte[] file = await System.IO.File.ReadAllBytesAsync(new Uri(url).LocalPath, cts.Token);
+                        if (downloadHandler != null) downloadHandler.m_Data = file;
+                        result = Result.Success;
+                    }
+                    else using (HttpRequestMessage msg = Message())
                     using (HttpResponseMessage res = await s_Client.SendAsync(msg, cts.Token))
                     {
                         byte[] body = await res.Content.ReadAsByteArrayAsync(cts.Token);
