@@ -17,6 +17,14 @@ public class CentreSceneTests : EngineTest
         GameDataManager.m_ARMode = ARMode.None;
     }
 
+    public override void Dispose()
+    {
+        base.Dispose();
+        ARSession.DeviceAvailability = ARSessionState.Unsupported;
+        GameDataManager.NeedCheck = true;
+        GameDataManager.m_ARMode = ARMode.None;
+    }
+
     static string[] Events() { return AndroidHost.Calls.Select(c => c.Event).ToArray(); }
     static bool Sent(string ev) { return AndroidHost.Calls.Exists(c => c.Event == ev); }
 

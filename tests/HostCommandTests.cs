@@ -13,6 +13,8 @@ public class HostCommandTests : EngineTest
         AndroidHost.Calls.Clear();
     }
 
+    public override void Dispose() { base.Dispose(); GameDataManager.m_ARMode = ARMode.None; }
+
     /// <summary>Sends one command to "MG" as the host does, then runs the frame that loads a scene.</summary>
     static string Send(string method, string param)
     {
