@@ -345,7 +345,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         var ys = ARMusicBoxItemFactory.Ins.Platform.GetComponent<MeshRenderer>();
         if (ys == null)
         {
-            ys = ARMusicBoxItemFactory.Ins.Platform.GetComponentInChildren<MeshRenderer>();
+            ys = ARMusicBoxItemFactory.Ins.Platform.GetComponentInChildren<MeshRenderer>(true);
         }
         if (ys != null)
         {

@@ -109,6 +109,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
                 Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.HideLoading();
                 // Retry starts a new request coroutine, and exit leaves the scene through Back.
                 Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.InitConfirm("网络异常", "网络请求发生错误，是否选择重试", "重试", "退出", RetryRequestConfig, Exist);
+                Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.ShowConfirm();
             }
             else
             {

@@ -22,6 +22,7 @@ public class ARVituralMusicBoxTraslate : MonoBehaviour
 
     void Update()
     { 
+        FingerRorate();
     }
 
 

@@ -123,11 +123,11 @@ public class CameraCtl : MonoBehaviour
         // The step is clamped so the new distance does not go past either limit.
         if (_Length - pinchScale > MaxLength)
         {
-            pinchScale = Mathf.Abs(MaxLength - _Length);
+            pinchScale = _Length - MaxLength;
         }
         else if (_Length - pinchScale < MinLength)
         {
-            pinchScale = -Mathf.Abs(MinLength - _Length);
+            pinchScale = _Length - MinLength;
         }
         Debug.Log("2--------" + pinchScale.ToString() + ",_Length = " + _Length.ToString());
 

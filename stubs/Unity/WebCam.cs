@@ -1,7 +1,6 @@
-// Stand-in for Unity's webcam: WebCamTexture and WebCamDevice. The cameras are what a test puts in
-// WebCamTexture.SimulatedDevices (none by default); a playing webcam has the requested size and
-// delivers no frames, so didUpdateThisFrame stays false.
-using System.Collections.Generic;
+// Stand-in for Unity's webcam: WebCamTexture and WebCamDevice. The device has a blank back and a
+// blank front camera; a playing webcam has the requested size and delivers a (blank) frame every
+// frame, so didUpdateThisFrame is true while it plays.
 
 namespace UnityEngine
 {
@@ -14,9 +13,7 @@ namespace UnityEngine
 
     public class WebCamTexture : Texture
     {
-        /// <summary>Stand-in only: the device's cameras.</summary>
-        public static readonly List<WebCamDevice> SimulatedDevices = new List<WebCamDevice>();
-        public static WebCamDevice[] devices { get { return SimulatedDevices.ToArray(); } }
+        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice("Back Camera", false), new WebCamDevice("Front Camera", true) }; } }
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
@@ -25,7 +22,7 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get; private set; }
-        public bool didUpdateThisFrame { get { return false; } }
+        public bool didUpdateThisFrame { get { return isPlaying; } }
         public int videoRotationAngle { get { return 0; } }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
