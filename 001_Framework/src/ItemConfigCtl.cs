@@ -56,6 +56,8 @@ public class ItemConfigCtl
     {
         switch (_Type)
         {
+            case "Doll":
+                return new List<ItemConfig>(Single<Data>.Ins.ItemConfigList.Doll.ToArray());
             case "Env":
                 return new List<ItemConfig>(Single<Data>.Ins.ItemConfigList.Env.ToArray());
             case "BigItem":
