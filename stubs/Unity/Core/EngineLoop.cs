@@ -114,6 +114,7 @@ namespace UnityEngine
             UnityEngine.SceneManagement.SceneManager.Reset();
             Resources.Reset();
             PlayerPrefs.Reload();
+            Input.SimulatedTouches.Clear();
         }
 
         internal static void DestroySceneObjects()
