@@ -13,7 +13,6 @@ public class ARTests : EngineTest
 {
     public ARTests()
     {
-        Input.SimulatedTouches.Clear();
         LeanTouch.Fingers.Clear();
         EngineLoop.Step();
         ARRaycastManager.SimulatedHits.Clear();
@@ -21,7 +20,6 @@ public class ARTests : EngineTest
 
     public override void Dispose()
     {
-        Input.SimulatedTouches.Clear();
         ARRaycastManager.SimulatedHits.Clear();
         GameDataManager.NeedCheck = true;
         base.Dispose();

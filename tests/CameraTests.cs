@@ -9,7 +9,6 @@ public class CameraTests : EngineTest
 
     public CameraTests()
     {
-        Input.SimulatedTouches.Clear();
         LeanTouch.Fingers.Clear();
         EngineLoop.Step();
         m_Cam = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
@@ -17,7 +16,6 @@ public class CameraTests : EngineTest
 
     public override void Dispose()
     {
-        Input.SimulatedTouches.Clear();
         Application.platform = RuntimePlatform.Android;
         base.Dispose();
     }

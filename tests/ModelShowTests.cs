@@ -12,14 +12,12 @@ public class ModelShowTests : EngineTest
 
     public ModelShowTests()
     {
-        Input.SimulatedTouches.Clear();
         LeanTouch.Fingers.Clear();
         EngineLoop.Step();
     }
 
     public override void Dispose()
     {
-        Input.SimulatedTouches.Clear();
         GameDataManager.NeedCheck = true;
         base.Dispose();
     }
