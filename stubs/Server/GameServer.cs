@@ -46,12 +46,7 @@ namespace StandIn.Server
             m_ItemList = Read("ItemList.json");
             m_AudioList = Read("AudioList.json");
             foreach (var p in m_Meta["Prices"].AsObject()) m_Prices[p.Key] = p.Value.GetValue<decimal>();
-            foreach (var u in m_Meta["Users"].AsArray())
-            {
-                var user = new User { UID = (string)u["UID"], Token = (string)u["Token"], Balance = u["Balance"].GetValue<decimal>() };
-                foreach (var b in u["Bag"].AsArray()) user.Bag[b["itemId"].ToString()] = (int)b["userCount"];
-                m_Users.Add(user);
-            }
+            ResetUsers();
             foreach (var b in JsonNode.Parse(Read("boxes.json")).AsObject())
                 Boxes[b.Key] = b.Value.GetValueKind() == JsonValueKind.String ? (string)b.Value : b.Value.ToJsonString(s_Plain);
         }
@@ -75,6 +70,21 @@ namespace StandIn.Server
         {
             m_Listener?.Close();
             m_Listener = null;
+        }
+
+        /// <summary>Puts every user back as seeded (balance and bag); a test that buys or saves calls it after.</summary>
+        public void ResetUsers()
+        {
+            lock (m_Lock)
+            {
+                m_Users.Clear();
+                foreach (var u in m_Meta["Users"].AsArray())
+                {
+                    var user = new User { UID = (string)u["UID"], Token = (string)u["Token"], Balance = u["Balance"].GetValue<decimal>() };
+                    foreach (var b in u["Bag"].AsArray()) user.Bag[b["itemId"].ToString()] = (int)b["userCount"];
+                    m_Users.Add(user);
+                }
+            }
         }
 
         /// <summary>Bag counts of the user with this token (itemId → count).</summary>

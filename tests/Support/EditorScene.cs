@@ -17,6 +17,8 @@ public sealed class EditorScene
     public MBChangeColor ChangeColor;
     public MarkMG Mark;
     public MBUIAudio Audio;
+    public MBUIBuy Buy;
+    public MBUIBuyPartList BuyList;
     public LeanSelectByFinger Select;
     public Camera Camera;
 
@@ -100,6 +102,28 @@ public sealed class EditorScene
         s.Audio = Get<MBUIAudio>("MBUIAudio", canvas);
         s.Audio._BGM_View = View("BGM_View", s.Audio.transform);
         s.Audio._Audio_View = View("Audio_View", s.Audio.transform);
+        // The sort toggles, one group; each passes itself to OnToggle as the scene's event does.
+        s.Audio.toggle_group = Obj("Toggles", s.Audio.transform, typeof(ToggleGroup)).transform;
+        foreach (string sort in new[] { "none", "BGM", "MixAudios", "Record" })
+        {
+            Toggle t = Get<Toggle>(sort, s.Audio.toggle_group);
+            t.group = s.Audio.toggle_group.GetComponent<ToggleGroup>();
+            MBUIAudio audio = s.Audio;
+            t.onValueChanged.AddListener(_ => audio.OnToggle(t));
+        }
+
+        // The one-part purchase and the missing-parts list hide themselves as they wake.
+        s.Buy = Get<MBUIBuy>("MBUIBuy", canvas);
+        s.Buy.text_num = Get<Text>("num", s.Buy.transform);
+        s.Buy.text_org_price = Get<Text>("org_price", s.Buy.transform);
+        s.Buy.text_price = Get<Text>("price", s.Buy.transform);
+        s.Buy.text_name = Get<Text>("name", s.Buy.transform);
+        MBUIBuyPartList l = s.BuyList = Get<MBUIBuyPartList>("MBUIBuyPartList", canvas);
+        l.btn_buy = Obj("Buy", l.transform);
+        l.btn_charge = Obj("Charge", l.transform);
+        l.totlePrice = Get<Text>("Total", l.transform);
+        l.balance = Get<Text>("Balance", l.transform);
+        l._View = View("View", l.transform);
 
         GameObject editor = new GameObject("EditorMG");
         Obj("girl", editor.transform);
