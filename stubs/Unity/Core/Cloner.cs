@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, bool worldStays)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -21,8 +21,7 @@ namespace UnityEngine
                 root.name = source.name + "(Clone)";
                 foreach (var pair in map)
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
-                if (parent != null) root.transform.SetParent(parent, worldStays && position == null ? true : false);
-                if (position != null) { root.transform.position = position.Value; root.transform.rotation = rotation.Value; }
+                if (parent != null) root.transform.SetParent(parent, worldStays);
                 return root;
             }, g => g);
             return original is GameObject ? copy : map[original];
@@ -69,7 +68,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool own = t.Assembly == s_Engine;
-                    if (!own && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    if (!own && !f.IsPublic) continue;
                     if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     object v = f.GetValue(from);
                     if (!TryCopy(v, f.FieldType, map, out object copied)) continue;

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         static readonly List<GameObject> s_Objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_PendingStart = new List<MonoBehaviour>();
-        static readonly List<(Object obj, float at)> s_Destroys = new List<(Object, float)>();
+        static readonly List<Object> s_Destroys = new List<Object>();
         static readonly Queue<Action> s_MainThread = new Queue<Action>();
         internal static bool s_Building, s_BuildingAsset;
         static int s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -25,7 +25,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_IsAsset && !g.m_Destroyed).ToArray(); }
         internal static IEnumerable<GameObject> AllObjects() { return s_Objects.ToArray(); }
         internal static void PendingStart(MonoBehaviour mb) { if (!s_PendingStart.Contains(mb)) s_PendingStart.Add(mb); }
-        internal static void DestroyLater(Object obj, float at) { s_Destroys.Add((obj, at)); }
+        internal static void DestroyLater(Object obj) { s_Destroys.Add(obj); }
 
         /// <summary>Runs an action on the main thread at the start of the next frame; callable from any thread.</summary>
         public static void Schedule(Action action) { lock (s_MainThread) s_MainThread.Enqueue(action); }
@@ -62,12 +62,10 @@ namespace UnityEngine
             Each(all, mb => { if (mb.m_Enabled && mb.m_Started) mb.Call("Update"); });
             Each(all, mb => mb.Tick());
             Each(Behaviours(), mb => { if (mb.m_Enabled && mb.m_Started) mb.Call("LateUpdate"); });
-            Each(Behaviours(), mb => mb.EndOfFrame());
-            float now = Time.time;
-            foreach (var d in s_Destroys.Where(d => d.at <= now).ToList())
+            foreach (Object d in s_Destroys.ToList())
             {
                 s_Destroys.Remove(d);
-                Object.DestroyImmediate(d.obj);
+                Object.DestroyImmediate(d);
             }
             FrameEnded?.Invoke();
         }
@@ -142,18 +140,10 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
-        public static float unscaledTime { get { return time; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoad; } }
-        public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        static float s_LevelLoad;
 
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
-        internal static void LevelLoaded() { s_LevelLoad = time; }
-        internal static void Reset() { deltaTime = 0; time = 0; frameCount = 0; s_LevelLoad = 0; }
+        internal static void Advance(float dt) { deltaTime = dt; time += dt; }
+        internal static void Reset() { deltaTime = 0; time = 0; }
     }
 }

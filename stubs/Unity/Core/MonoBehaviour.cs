@@ -14,42 +14,11 @@ namespace UnityEngine
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_End;
-        public WaitForSecondsRealtime(float seconds) { m_End = Time.realtimeSinceStartup + seconds; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_End; } }
-    }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         volatile bool m_Done;
         public bool isDone { get { return m_Done; } }
-        public virtual float progress { get { return m_Done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         /// <summary>Marks the operation done on the main thread at the next frame (callable from any thread).</summary>
@@ -98,8 +67,7 @@ namespace UnityEngine
                 }
                 if (!more) { m_Stack.Pop(); continue; }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { m_Stack.Push(nested); continue; }
-                if (y is CustomYieldInstruction cy) { if (!cy.keepWaiting) continue; m_Stack.Push(cy); }
+                if (y is IEnumerator nested) { m_Stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) m_WaitUntil = Time.time + w.m_Seconds;
                 if (y is AsyncOperation op && op.isDone) continue;
                 m_Wait = y;
@@ -114,7 +82,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         internal bool m_Awoken, m_Started, m_Enabled;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-        internal readonly List<(string name, float at, float repeat)> m_Invokes = new List<(string, float, float)>();
+        internal readonly List<(string name, float at)> m_Invokes = new List<(string, float)>();
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
@@ -199,27 +167,15 @@ namespace UnityEngine
             if (c.m_Done) m_Coroutines.Remove(c);
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = FindMethod(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
-        }
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.m_Done = true;
-            m_Coroutines.Remove(routine);
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in m_Coroutines.ToArray())
-                if (c.m_Stack.Contains(routine)) StopCoroutine(c);
-        }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)FindMethod(GetType(), methodName).Invoke(this, null)); }
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in m_Coroutines.ToArray())
-                if (c.m_Stack.ToArray()[c.m_Stack.Count - 1].GetType().Name.Contains("<" + methodName + ">")) StopCoroutine(c);
+                if (c.m_Stack.ToArray()[c.m_Stack.Count - 1].GetType().Name.Contains("<" + methodName + ">"))
+                {
+                    c.m_Done = true;
+                    m_Coroutines.Remove(c);
+                }
         }
         public void StopAllCoroutines()
         {
@@ -227,14 +183,10 @@ namespace UnityEngine
             m_Coroutines.Clear();
         }
 
-        public void Invoke(string methodName, float time) { m_Invokes.Add((methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { m_Invokes.Add((methodName, Time.time + time, repeatRate)); }
+        public void Invoke(string methodName, float time) { m_Invokes.Add((methodName, Time.time + time)); }
         public void CancelInvoke() { m_Invokes.Clear(); }
         public void CancelInvoke(string methodName) { m_Invokes.RemoveAll(i => i.name == methodName); }
-        public bool IsInvoking() { return m_Invokes.Count > 0; }
         public bool IsInvoking(string methodName) { return m_Invokes.Exists(i => i.name == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
 
         /// <summary>One frame's coroutine and Invoke work for this behaviour.</summary>
         internal void Tick()
@@ -242,7 +194,7 @@ namespace UnityEngine
             foreach (Coroutine c in m_Coroutines.ToArray())
             {
                 if (c.m_Done || m_Destroyed || !gameObject.activeInHierarchy) continue;
-                if (c.m_Wait is WaitForEndOfFrame || !c.Ready()) continue;
+                if (!c.Ready()) continue;
                 c.Step();
                 if (c.m_Done) m_Coroutines.Remove(c);
             }
@@ -250,19 +202,8 @@ namespace UnityEngine
             {
                 var inv = m_Invokes[i];
                 if (Time.time < inv.at || m_Destroyed) continue;
-                if (inv.repeat >= 0) m_Invokes[i] = (inv.name, inv.at + Math.Max(inv.repeat, 0.0001f), inv.repeat);
-                else m_Invokes.RemoveAt(i--);
+                m_Invokes.RemoveAt(i--);
                 Call(inv.name);
-            }
-        }
-
-        internal void EndOfFrame()
-        {
-            foreach (Coroutine c in m_Coroutines.ToArray())
-            {
-                if (!(c.m_Wait is WaitForEndOfFrame) || c.m_Done || m_Destroyed) continue;
-                c.Step();
-                if (c.m_Done) m_Coroutines.Remove(c);
             }
         }
     }
