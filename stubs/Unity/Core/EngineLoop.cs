@@ -23,7 +23,6 @@ namespace UnityEngine
         internal static void Register(GameObject go) { s_Objects.Add(go); }
         internal static void Unregister(GameObject go) { s_Objects.Remove(go); }
         internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_IsAsset && !g.m_Destroyed).ToArray(); }
-        internal static IEnumerable<GameObject> AllObjects() { return s_Objects.ToArray(); }
         internal static void PendingStart(MonoBehaviour mb) { if (!s_PendingStart.Contains(mb)) s_PendingStart.Add(mb); }
         internal static void DestroyLater(Object obj) { s_Destroys.Add(obj); }
 
