@@ -11,7 +11,6 @@ namespace LitJson
 {
     public class JsonBetterList<T> : List<T>
     {
-        public JsonBetterList() { }
         public JsonBetterList(IEnumerable<T> items) : base(items) { }
     }
 

@@ -11,11 +11,11 @@ using System.Web;
 namespace StandIn.Server
 {
     /// <summary>One request as the server received it.</summary>
-    public record Received(string Method, string Path, string Query, string Body, string Authorization);
+    public record Received(string Method, string Path, string Body, string Authorization);
 
     public class GameServer
     {
-        class User { public string UID, Token; public decimal Balance; public Dictionary<string, int> Bag = new(); }
+        class User { public string Token; public decimal Balance; public Dictionary<string, int> Bag = new(); }
 
         HttpListener m_Listener;
         readonly object m_Lock = new();
@@ -38,9 +38,9 @@ namespace StandIn.Server
 
         public string BaseUrl { get; private set; }
 
-        public GameServer(string seedDir = null)
+        public GameServer()
         {
-            seedDir ??= Path.Combine(AppContext.BaseDirectory, "seed");
+            string seedDir = Path.Combine(AppContext.BaseDirectory, "seed");
             string Read(string f) => File.ReadAllText(Path.Combine(seedDir, f));
             m_Meta = JsonNode.Parse(Read("server.json")).AsObject();
             m_ItemList = Read("ItemList.json");
@@ -66,12 +66,6 @@ namespace StandIn.Server
             return BaseUrl;
         }
 
-        public void Stop()
-        {
-            m_Listener?.Close();
-            m_Listener = null;
-        }
-
         /// <summary>Puts every user back as seeded (balance and bag); a test that buys or saves calls it after.</summary>
         public void ResetUsers()
         {
@@ -80,15 +74,13 @@ namespace StandIn.Server
                 m_Users.Clear();
                 foreach (var u in m_Meta["Users"].AsArray())
                 {
-                    var user = new User { UID = (string)u["UID"], Token = (string)u["Token"], Balance = u["Balance"].GetValue<decimal>() };
+                    var user = new User { Token = (string)u["Token"], Balance = u["Balance"].GetValue<decimal>() };
                     foreach (var b in u["Bag"].AsArray()) user.Bag[b["itemId"].ToString()] = (int)b["userCount"];
                     m_Users.Add(user);
                 }
             }
         }
 
-        /// <summary>Bag counts of the user with this token (itemId → count).</summary>
-        public Dictionary<string, int> BagOf(string token) { lock (m_Lock) return new(m_Users.First(u => u.Token == token).Bag); }
         public decimal BalanceOf(string token) { lock (m_Lock) return m_Users.First(u => u.Token == token).Balance; }
 
         async Task Loop()
@@ -107,7 +99,7 @@ namespace StandIn.Server
         {
             var req = ctx.Request;
             string body = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
-            var rec = new Received(req.HttpMethod, req.Url.AbsolutePath, req.Url.Query, body, req.Headers["authorization"]);
+            var rec = new Received(req.HttpMethod, req.Url.AbsolutePath, body, req.Headers["authorization"]);
             int status = 200;
             byte[] answer;
             lock (m_Lock)

@@ -22,20 +22,14 @@ namespace UnityEngine.XR.ARSubsystems
     [Flags]
     public enum TrackableType
     {
-        None = 0,
         PlaneWithinPolygon = 1,
-        PlaneWithinBounds = 2,
-        PlaneWithinInfinity = 4,
-        PlaneEstimated = 8,
-        Planes = 15,
-        FeaturePoint = 16,
         All = 31,
     }
 }
 
 namespace UnityEngine.XR.ARFoundation
 {
-    public enum ARSessionState { None, Unsupported, CheckingAvailability, NeedsInstall, Installing, Ready, SessionInitializing, SessionTracking }
+    public enum ARSessionState { None, Unsupported, CheckingAvailability, NeedsInstall, Ready }
 
     public class ARSession : MonoBehaviour
     {
@@ -55,9 +49,8 @@ namespace UnityEngine.XR.ARFoundation
 
     public struct ARRaycastHit
     {
-        public ARRaycastHit(Pose pose, float distance, TrackableType hitType) { this.pose = pose; this.distance = distance; this.hitType = hitType; }
+        public ARRaycastHit(Pose pose, float distance, TrackableType hitType) { this.pose = pose; this.hitType = hitType; }
         public Pose pose { get; }
-        public float distance { get; }
         public TrackableType hitType { get; }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's audio: AudioClip (a name and a length, no samples are played) and AudioSource
 // (plain state: clip, volume, loop, playing, following the frame clock); a clip loaded over the web
-// request (UnityWebRequestMultimedia, DownloadHandlerAudioClip) keeps the bytes it got, undecoded.
+// request (UnityWebRequestMultimedia, DownloadHandlerAudioClip) takes its length from the bytes it got.
 namespace UnityEngine
 {
     public enum AudioType { UNKNOWN = 0 }
@@ -8,13 +8,11 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        /// <summary>The bytes the clip was loaded from; nothing is decoded.</summary>
-        internal byte[] m_Data;
 
         /// <summary>A clip of loaded bytes; a RIFF/WAVE header gives its length (data size over byte rate).</summary>
         internal static AudioClip FromData(string name, byte[] d)
         {
-            var clip = new AudioClip { name = name, m_Data = d };
+            var clip = new AudioClip { name = name };
             if (d.Length < 12 || System.Text.Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || System.Text.Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return clip;
             int byteRate = 0;
             for (int i = 12; i + 8 <= d.Length; i += 8 + System.BitConverter.ToInt32(d, i + 4))
@@ -24,11 +22,6 @@ namespace UnityEngine
                 if (id == "data" && byteRate > 0) { clip.length = (float)System.BitConverter.ToInt32(d, i + 4) / byteRate; break; }
             }
             return clip;
-        }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
     }
 

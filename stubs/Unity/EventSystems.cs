@@ -9,7 +9,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) { }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
     }
 
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }

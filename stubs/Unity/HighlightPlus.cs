@@ -4,8 +4,8 @@ using UnityEngine;
 
 namespace HighlightPlus
 {
-    public enum QualityLevel { Fastest, High, Highest, Medium }
-    public enum SeeThroughMode { WhenHighlighted, AlwaysWhenOccluded, Never }
+    public enum QualityLevel { Fastest }
+    public enum SeeThroughMode { Never }
 
     public class HighlightEffect : MonoBehaviour
     {

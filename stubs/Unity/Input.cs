@@ -1,10 +1,10 @@
 // Stand-in for Unity's touch input: Input, Touch and TouchPhase. There is no device: the touches
-// of the current frame are whatever a test or the start program puts in Input.SimulatedTouches.
+// of the current frame are whatever a test puts in Input.SimulatedTouches.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Moved, Ended, Canceled }
 
     public struct Touch
     {

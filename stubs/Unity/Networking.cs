@@ -45,7 +45,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
         internal void Done() { Finish(); }
     }
 
@@ -68,7 +67,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return m_Op != null && m_Op.isDone; } }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -86,7 +84,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            m_Op = new UnityWebRequestAsyncOperation { webRequest = this };
+            m_Op = new UnityWebRequestAsyncOperation();
             Task.Run(() => Run(timeout));
             return m_Op;
         }

@@ -75,7 +75,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -90,7 +89,7 @@ namespace UnityEngine
             {
                 if (!c.bounds.IntersectRay(ray, out float d) || d > maxDistance || (hit && d >= hitInfo.distance)) continue;
                 hit = true;
-                hitInfo = new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d };
+                hitInfo = new RaycastHit { collider = c, distance = d };
             }
             return hit;
         }

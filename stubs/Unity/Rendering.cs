@@ -2,7 +2,7 @@
 // drawn), Renderer/MeshRenderer and Material (a property store; every model is a unit cube),
 // Shader, textures (Texture2D keeps its pixels and writes real PNG files; a camera renders nothing,
 // so read-back pixels are blank), Sprite, Canvas, RectTransform, ColorUtility, Font, Animator and
-// ParticleSystem (plain state).
+// ParticleSystem (nothing plays).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,9 +14,9 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        /// <summary>The device's screen size; a test or the start program may set it.</summary>
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        /// <summary>The device's screen size.</summary>
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     public class Camera : Behaviour
@@ -73,28 +73,19 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] m_Materials = { new Material((Shader)null) };
-        bool m_Enabled = true;
         [NonSerialized] bool m_Instanced;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
         public Material sharedMaterial
         {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
             set { m_Materials = new[] { value }; }
         }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); } }
 
         /// <summary>As in Unity, the first read gives this renderer its own copies of its materials.</summary>
         public Material material
         {
             get { Instance(); return sharedMaterial; }
             set { sharedMaterial = value; m_Instanced = true; }
-        }
-        public Material[] materials
-        {
-            get { Instance(); return sharedMaterials; }
-            set { sharedMaterials = value; m_Instanced = true; }
         }
         void Instance()
         {
@@ -144,7 +135,7 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return m_Props.TryGetValue(name, out object v) ? v as Texture : null; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -160,10 +151,7 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
             Resize(width, height);
-            this.format = format;
         }
-
-        public TextureFormat format { get; private set; }
 
         void Resize(int w, int h)
         {
@@ -271,8 +259,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public int depth { get; set; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
         /// <summary>Nothing renders into it, so every pixel stays blank.</summary>
         internal Color32 GetPixel(int x, int y) { return default(Color32); }
@@ -349,28 +336,17 @@ namespace UnityEngine
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font { name = fontname }; }
     }
 
-    /// <summary>Keeps the state it was last asked to play; no animation runs.</summary>
+    /// <summary>No animation runs.</summary>
     public class Animator : Behaviour
     {
-        public string currentState { get; private set; }
-        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { currentState = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { }
     }
 
+    /// <summary>No particles play.</summary>
     public class ParticleSystem : Component
     {
-        bool m_Playing;
-        public bool isPlaying { get { return m_Playing; } }
-        public void Play(bool withChildren)
-        {
-            m_Playing = true;
-            if (withChildren) foreach (ParticleSystem p in ChildSystems()) p.m_Playing = true;
-        }
-        public void Stop(bool withChildren)
-        {
-            m_Playing = false;
-            if (withChildren) foreach (ParticleSystem p in ChildSystems()) p.m_Playing = false;
-        }
-        IEnumerable<ParticleSystem> ChildSystems() { return GetComponentsInChildren<ParticleSystem>(true); }
+        public void Play(bool withChildren) { }
+        public void Stop(bool withChildren) { }
     }
 }
