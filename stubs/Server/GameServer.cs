@@ -230,35 +230,7 @@ namespace StandIn.Server
             return ms.ToArray();
         }
 
-        /// <summary>A 1x1 white PNG.</summary>
-        static byte[] BlankPng()
-        {
-            var ms = new MemoryStream();
-            ms.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            void Chunk(string type, byte[] data)
-            {
-                var td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-                ms.Write(BigEndian((uint)data.Length)); ms.Write(td); ms.Write(BigEndian(Crc(td)));
-            }
-            Chunk("IHDR", BigEndian(1).Concat(BigEndian(1)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
-            var z = new MemoryStream();
-            using (var zs = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Optimal, true)) zs.Write(new byte[] { 0, 255, 255, 255 });
-            Chunk("IDAT", z.ToArray());
-            Chunk("IEND", Array.Empty<byte>());
-            return ms.ToArray();
-        }
-
-        static byte[] BigEndian(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-
-        static uint Crc(byte[] data)
-        {
-            uint c = 0xFFFFFFFF;
-            foreach (byte b in data)
-            {
-                c ^= b;
-                for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-            }
-            return ~c;
-        }
+        /// <summary>A 1x1 blank PNG, written as the engine stand-in writes a texture.</summary>
+        static byte[] BlankPng() => new UnityEngine.Texture2D(1, 1).EncodeToPNG();
     }
 }
