@@ -49,14 +49,6 @@ public class ARTests : EngineTest
 
     static ARVituralMusicBoxManager OpenVirtual() { return Open<ARVituralMusicBoxManager>(SceneMG.LoadVituralMusicBox); }
 
-    static T Wait<T>(Func<T> get) where T : class
-    {
-        T found = null;
-        Assert.True(EngineLoop.RunUntil(() => (found = get()) != null), "timed out");
-        return found;
-    }
-
-    static Transform Pop(string name) { return GameObject.Find("PopCanvas")?.transform.Find(name); }
 
     static void Touch(Vector2 at)
     {

@@ -26,7 +26,6 @@ public class EditorMusicSaveTests : EngineTest
     }
     static void Host(string method, string arg) { GameObject.Find("MG").SendMessage(method, arg); }
     static string[] Sent(string ev) { return AndroidHost.Calls.Where(c => c.Event == ev).Select(c => c.Message).ToArray(); }
-    static Transform Pop(string name) { return GameObject.Find("PopCanvas")?.transform.Find(name); }
     static string Tip() { return Pop("TipInfoWindow").GetComponent<TipInfoCtrl>().m_Content.text; }
     static ConfirmCtrl Confirm() { return Pop("ConfirmWindow").GetComponent<ConfirmCtrl>(); }
     static bool Loading() { return Pop("Loading").gameObject.activeSelf; }

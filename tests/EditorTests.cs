@@ -18,7 +18,6 @@ public class EditorTests : EngineTest
         Assert.True(s.WaitLoaded());
         return s;
     }
-    static Transform Pop(string name) { return GameObject.Find("PopCanvas")?.transform.Find(name); }
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<Text>().text; }
     static int[] Nums(params string[] ids) { return ids.Select(id => BagData.MyBag.Dict[id].Num).ToArray(); }
     static Transform Part(string id) { return GameObject.Find(id)?.transform; }

@@ -20,10 +20,7 @@ public class ViewerTests : EngineTest
     {
         new GameObject("MG").AddComponent<NativeBridge>();
         DataAnalysis.Init();
-        int loaded = 0;
-        new ItemConfigCtl().Init(() => loaded++);
-        new AudioConfigCtl().Init(() => loaded++);
-        Assert.True(EngineLoop.RunUntil(() => loaded == 2));
+        EditorScene.LoadConfigs();
         GameObject.Find("MG").GetComponent<NativeBridge>().OpenMBReader(param);
         EngineLoop.Step();
         Assert.Equal("MBReadScene", SceneManager.GetActiveScene().name);
@@ -47,15 +44,6 @@ public class ViewerTests : EngineTest
         return t == null ? null : t.gameObject;
     }
 
-    /// <summary>Runs frames until it is there; frames of no time keep the turning base still.</summary>
-    static T Wait<T>(Func<T> get, float dt = 1f / 30f) where T : class
-    {
-        T found = null;
-        Assert.True(EngineLoop.RunUntil(() => (found = get()) != null, 10f, dt), "timed out");
-        return found;
-    }
-
-    static Transform Pop(string name) { return GameObject.Find("PopCanvas")?.transform.Find(name); }
 
     static ConfirmCtrl ShownConfirm(string title)
     {

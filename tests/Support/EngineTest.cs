@@ -42,6 +42,17 @@ public abstract class EngineTest : IDisposable
 
     public virtual void Dispose() { EngineLoop.Reset(); }
 
+    /// <summary>Runs frames until the thing is there (frames of no time keep a turning base still).</summary>
+    protected static T Wait<T>(Func<T> get, float dt = 1f / 30f) where T : class
+    {
+        T found = null;
+        Assert.True(EngineLoop.RunUntil(() => (found = get()) != null, 10f, dt), "timed out");
+        return found;
+    }
+
+    /// <summary>A pop-up under the shared pop-up canvas.</summary>
+    protected static Transform Pop(string name) { return GameObject.Find("PopCanvas")?.transform.Find(name); }
+
     /// <summary>Forgets every Framework single instance, as a fresh app start has none.</summary>
     static void ClearSingletons()
     {
