@@ -74,10 +74,15 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<T>(op);
         }
 
-        /// <summary>The blank placeholder model of a key, an asset outside the scene.</summary>
+        static readonly Dictionary<string, GameObject> s_Models = new Dictionary<string, GameObject>();
+
+        /// <summary>The blank placeholder model of a key, an asset outside the scene, made once per key.</summary>
         static GameObject Model(object key)
         {
-            return EngineLoop.Build(true, () => new GameObject(key.ToString(), typeof(MeshRenderer), typeof(MeshCollider)), g => g);
+            string name = key.ToString();
+            if (!s_Models.TryGetValue(name, out GameObject model) || model == null)
+                s_Models[name] = model = EngineLoop.Build(true, () => new GameObject(name, typeof(MeshRenderer), typeof(MeshCollider)), g => g);
+            return model;
         }
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
