@@ -80,14 +80,14 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        /// <summary>The nearest enabled collider along the ray.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default(RaycastHit);
             bool hit = false;
             foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.enabled))
             {
-                if (!c.bounds.IntersectRay(ray, out float d) || d > maxDistance || (hit && d >= hitInfo.distance)) continue;
+                if (!c.bounds.IntersectRay(ray, out float d) || (hit && d >= hitInfo.distance)) continue;
                 hit = true;
                 hitInfo = new RaycastHit { collider = c, distance = d };
             }
