@@ -159,29 +159,20 @@ namespace Lean.Touch
 
     public static class LeanGesture
     {
-        public static Vector2 GetScreenCenter(List<LeanFinger> fingers)
+        /// <summary>The mean of a point of each finger; zero with no finger.</summary>
+        static Vector2 Mean(List<LeanFinger> fingers, System.Func<LeanFinger, Vector2> point)
         {
             if (fingers.Count == 0) return Vector2.zero;
             Vector2 sum = Vector2.zero;
-            foreach (LeanFinger f in fingers) sum += f.ScreenPosition;
+            foreach (LeanFinger f in fingers) sum += point(f);
             return sum / fingers.Count;
         }
 
-        static Vector2 LastCenter(List<LeanFinger> fingers)
-        {
-            Vector2 sum = Vector2.zero;
-            foreach (LeanFinger f in fingers) sum += f.LastScreenPosition;
-            return sum / fingers.Count;
-        }
+        public static Vector2 GetScreenCenter(List<LeanFinger> fingers) { return Mean(fingers, f => f.ScreenPosition); }
+        static Vector2 LastCenter(List<LeanFinger> fingers) { return Mean(fingers, f => f.LastScreenPosition); }
 
         /// <summary>The mean movement of the fingers since the last frame.</summary>
-        public static Vector2 GetScreenDelta(List<LeanFinger> fingers)
-        {
-            if (fingers.Count == 0) return Vector2.zero;
-            Vector2 sum = Vector2.zero;
-            foreach (LeanFinger f in fingers) sum += f.ScreenDelta;
-            return sum / fingers.Count;
-        }
+        public static Vector2 GetScreenDelta(List<LeanFinger> fingers) { return Mean(fingers, f => f.ScreenDelta); }
 
         /// <summary>How much the fingers spread since the last frame (now over then); 1 with fewer than two.</summary>
         public static float GetPinchScale(List<LeanFinger> fingers, float wheelSensitivity = 0f)
