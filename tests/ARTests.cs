@@ -78,7 +78,7 @@ public class ARTests : EngineTest
         Touch(new Vector2(500, 900));
         Assert.False(m.aRParentPrefab.activeSelf);
 
-        ARRaycastManager.SimulatedHits.Add(new ARRaycastHit(new Pose(new Vector3(1, 0, 2), Quaternion.identity), 2f, TrackableType.PlaneWithinPolygon));
+        ARRaycastManager.SimulatedHits.Add(new ARRaycastHit(new Pose(new Vector3(1, 0, 2), Quaternion.identity), TrackableType.PlaneWithinPolygon));
         Touch(new Vector2(500, 900));
         Assert.True(m.aRParentPrefab.activeSelf);
         Assert.Equal(new Vector3(1, 0, 2), parent.position);
@@ -87,7 +87,7 @@ public class ARTests : EngineTest
         Assert.True(box.Find("Model/Platform").GetComponent<PlatformRot>().isPlay);
         AssertPlaying(box.Find("Music/BGM"));
 
-        ARRaycastManager.SimulatedHits[0] = new ARRaycastHit(new Pose(new Vector3(5, 0, 5), Quaternion.identity), 2f, TrackableType.PlaneWithinPolygon);
+        ARRaycastManager.SimulatedHits[0] = new ARRaycastHit(new Pose(new Vector3(5, 0, 5), Quaternion.identity), TrackableType.PlaneWithinPolygon);
         m.sessionOrignPrefab.GetComponent<ARRaycastManager>().enabled = true;
         Touch(new Vector2(100, 100));
         Assert.Equal(new Vector3(1, 0, 2), parent.position);

@@ -49,7 +49,7 @@ namespace UnityEngine.XR.ARFoundation
 
     public struct ARRaycastHit
     {
-        public ARRaycastHit(Pose pose, float distance, TrackableType hitType) { this.pose = pose; this.hitType = hitType; }
+        public ARRaycastHit(Pose pose, TrackableType hitType) { this.pose = pose; this.hitType = hitType; }
         public Pose pose { get; }
         public TrackableType hitType { get; }
     }
