@@ -41,6 +41,7 @@ public class LogTests : EngineTest
         TraceLog.Instance.Log("boot", LogLevel.Trace);
         TraceLog.Instance.Log("box 7 saved", LogLevel.Log);
         TraceLog.Instance.Log("box 7 failed", LogLevel.Error);
+        TraceLog.Instance.Log(null, LogLevel.Log);  // a failed request's _Obj as string
         EngineLoop.Run(1);
 
         Tap(log.BtnOpen, 5);
@@ -52,10 +53,10 @@ public class LogTests : EngineTest
         Assert.False(log.BtnOpen.gameObject.activeSelf);
 
         Tap(log.BtnArray[5]);                       // Trace off: hidden, still counted
-        Assert.Equal(new[] { "box 7 saved", "box 7 failed" }, LogData._Data.m_FilterLists.Select(d => d._Log));
+        Assert.Equal(new[] { "box 7 saved", "box 7 failed", "Null" }, LogData._Data.m_FilterLists.Select(d => d._Log));
         Assert.Equal("<Color=grey>Trace 1</Color>", log.TextLevel[0].text);
         Tap(log.BtnArray[5]);
-        Assert.Equal(3, LogData._Data.m_FilterLists.Count);
+        Assert.Equal(4, LogData._Data.m_FilterLists.Count);
 
         log.InputFilter.onEndEdit.Invoke("failed");
         Assert.Equal(new[] { "box 7 failed" }, LogData._Data.m_FilterLists.Select(d => d._Log));

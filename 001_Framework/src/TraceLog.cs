@@ -31,7 +31,7 @@ public class TraceLog
     public void Log(string msg, LogLevel level = LogLevel.Log, bool flag = false)
     {
         LogItemData Item = new LogItemData();
-        Item._Log = msg;
+        Item._Log = msg ?? "Null";             // as the console shows a null message
         Item._Tag = "";
         Item._Time = System.DateTime.Now.ToString("HH:mm:ss.fff");
         Item._Stack = "";
