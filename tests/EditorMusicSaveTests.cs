@@ -26,7 +26,7 @@ public class EditorMusicSaveTests : EngineTest
     }
     static void Host(string method, string arg) { GameObject.Find("MG").SendMessage(method, arg); }
     static string[] Sent(string ev) { return AndroidHost.Calls.Where(c => c.Event == ev).Select(c => c.Message).ToArray(); }
-    static string Tip() { return Pop("TipInfoWindow").GetComponent<TipInfoCtrl>().m_Content.text; }
+    static string Tip() { return Pop("TipInfoWindow")?.GetComponent<TipInfoCtrl>().m_Content.text; }
     static ConfirmCtrl Confirm() { return Pop("ConfirmWindow").GetComponent<ConfirmCtrl>(); }
     static bool Loading() { return Pop("Loading").gameObject.activeSelf; }
     static AudioSource Source(string path) { return GameObject.Find("Box/Music/" + path)?.GetComponentInChildren<AudioSource>(); }
@@ -155,12 +155,14 @@ public class EditorMusicSaveTests : EngineTest
         Assert.Equal("(0.50, 0.50, 0.50) (1,0.5,0.5,1) ", star.Scale + " " + star.Color + " " + tree.Color);
         Assert.Equal("BGM 801 901:0", box.Music.Sort + " " + box.Music.BGM + " " + box.Music.MixAudios[0].ID + ":" + box.Music.MixAudios[0].Volumn);
 
-        Assert.True(EngineLoop.RunUntil(() => BagData.MyBag.Dict["3001"].Num == 2 && !Loading()));
+        // Two trees owned, one in the saved box.
+        Assert.True(EngineLoop.RunUntil(() => BagData.MyBag.Dict["3001"].Num == 1 && !Loading()));
     }
 
     [Fact]
     public void SaveAnswered171ListsTheMissingPartsAndBuySavesAgain()
     {
+        Server.SetBalance(EditorScene.Token, 20);
         EditorScene s = Open("9");
         s.UI.Btn_Save();
         Assert.True(Shown(s.BuyList));
@@ -175,13 +177,13 @@ public class EditorMusicSaveTests : EngineTest
         Assert.True(Shown(s.UI.FengzhuangPanel.transform));
         Assert.True((bool)Saved()["saveStatus"]);
         Assert.Equal(15, Server.BalanceOf(EditorScene.Token));
-        Assert.True(EngineLoop.RunUntil(() => BagData.MyBag.Dict["6002"].Num == 1));
     }
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<Text>().text; }
 
     [Fact]
     public void ASaveRefusedShowsItsMessageAndAListTheBalanceCannotCoverOffersCharge()
     {
+        Server.SetBalance(EditorScene.Token, 20);
         EditorScene s = Open("9");
         s.UI.Btn_Save();
         Assert.True(Shown(s.BuyList));
@@ -211,6 +213,10 @@ public class EditorMusicSaveTests : EngineTest
     {
         EditorScene s = Open("10");
         BagData.MyBag.Dict["3002"].Num = 7;
+        s.Buy.Show("4", "Tree", "3001");
+        s.Buy.On_Buy();                             // no balance yet
+        Assert.True(EngineLoop.RunUntil(() => Tip() == "balance too low" && !Loading()));
+        Server.SetBalance(EditorScene.Token, 20);
         s.Buy.Show("4", "Tree", "3001");
         s.Buy.On_Reduce();
         Assert.True(s.Buy.gameObject.activeSelf);
@@ -248,8 +254,14 @@ public class EditorMusicSaveTests : EngineTest
         Confirm().Confirm();
         Assert.Equal(2, Sent("UploadImage").Length);
 
+        // Packaging costs the boxing price (10): refused with no balance, then charged.
+        Host("UploadImageFin", "http://cdn.example/image/default/shot.png");
+        Assert.True(EngineLoop.RunUntil(() => Tip() == "封装失败,balance too low"));
+        Assert.False(Server.Boxed.ContainsKey("e2-7"));
+        Server.SetBalance(EditorScene.Token, 12);
         Host("UploadImageFin", "http://cdn.example/image/default/shot.png");
         Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "CenterScene"));
+        Assert.Equal(2, Server.BalanceOf(EditorScene.Token));
         var boxed = Server.Boxed["e2-7"];
         Assert.Equal("My box http://cdn.example/image/default/shot.png " + Screen.width + "x" + Screen.height,
             boxed["name"] + " " + boxed["preview"] + " " + boxed["imgWidth"] + "x" + boxed["imgHigh"]);

@@ -45,8 +45,10 @@ public class EditorTests : EngineTest
         Assert.False(Pop("Loading").gameObject.activeSelf);
         Assert.Contains(Server.Requests.Skip(from), r => r.Path == "/baby-app/music/mySubList" && r.Authorization == "Bearer " + EditorScene.Token);
 
-        // Every sort but the dolls is padded with zero-count entries; every mix track gets volume 0.
-        Assert.Equal(new[] { 2, 0, 1 }, Nums("3001", "3002", "2001"));
+        // The bag holds what the box doesn't (the Dancer is in it); every sort but the dolls is padded
+        // with zero-count entries; every mix track gets volume 0.
+        Assert.Equal(new[] { 1, 0, 0 }, Nums("3001", "3002", "2001"));
+        Assert.Equal("Dancer数量不足", s.Editor.CanAdd(BagData.MyBag.Dict["2001"]));
         Assert.False(BagData.MyBag.Dict.ContainsKey("2002"));
         Assert.Equal("901:0 902:0 903:0", string.Join(" ", s.Editor._used_Music.MixAudios.Select(m => m.ID + ":" + m.Volumn)));
         Assert.Equal("801", s.Editor._used_Music.BGM);
@@ -92,7 +94,7 @@ public class EditorTests : EngineTest
     public void TabsListTheBagWithNamesCountsAndIconsDownloadedOnce()
     {
         EditorScene s = Open("7");
-        string[] want = { "1001:1 1002:1", "2001:1", "3001:2 3002:0", "4001:3 4002:0", "5001:1 5002:0", "6001:1 6002:0" };
+        string[] want = { "1001:0 1002:1", "2001:0", "3001:1 3002:0", "4001:2 4002:0", "5001:1 5002:0", "6001:0 6002:0" };
         for (int tab = 0; tab < 6; tab++)
         {
             s.UI.OnClick_BTN(tab);
@@ -159,7 +161,7 @@ public class EditorTests : EngineTest
         Pop("ConfirmWindow").GetComponent<ConfirmCtrl>().Confirm();
         Assert.True(EngineLoop.RunUntil(() => s.Editor._used_Platform.ID == "1002"));
         EngineLoop.Step();
-        Assert.Equal(new[] { 2, 0, 2, 3, 4 }, Nums("1001", "1002", "2001", "3001", "4001"));
+        Assert.Equal(new[] { 1, 0, 1, 2, 3 }, Nums("1001", "1002", "2001", "3001", "4001"));
         Assert.Empty(s.Editor._used_Part);
         Assert.Equal("1002", GameObject.Find("Box/Model/Platform").transform.Cast<Transform>().Single().name);
         Assert.Equal(0, Part("1002").Find("Objects").childCount);
@@ -172,7 +174,7 @@ public class EditorTests : EngineTest
         Assert.True(oldEnv == null);
         Assert.Same(s.Editor._used_Env_Obj.transform, GameObject.Find("Box/Model/Env").transform.Cast<Transform>().Single());
         Assert.NotNull(s.Editor._used_Env_Obj.GetComponent<SkyBoxUtil>());
-        Assert.Equal(new[] { 2, -1 }, Nums("6001", "6002"));
+        Assert.Equal(new[] { 1, -1 }, Nums("6001", "6002"));
     }
 
     [Fact]
@@ -288,7 +290,7 @@ public class EditorTests : EngineTest
         EngineLoop.Step();
         Assert.Null(Part("5001"));
         Assert.Null(s.Editor.CurrSelect);
-        Assert.Equal("2", Text(Row(s, "5001"), "num"));
+        Assert.Equal("1", Text(Row(s, "5001"), "num"));
         Assert.Equal("4001", s.Editor._used_Part.Single().ID);
 
         s.Tap(s.ScreenOf(new Vector3(-0.4f, 0.5f, -0.4f)));
@@ -297,6 +299,6 @@ public class EditorTests : EngineTest
         Assert.Null(Part("1002"));
         Assert.Null(s.Editor._used_Platform);
         Assert.Empty(s.Editor._used_Part);
-        Assert.Equal(new[] { 2, 2, 4 }, Nums("1002", "5001", "4001"));
+        Assert.Equal(new[] { 1, 1, 3 }, Nums("1002", "5001", "4001"));
     }
 }

@@ -116,20 +116,27 @@ public class NetworkTests : EngineTest
     [Fact]
     public void RefusedLicenceHidesMGAndObjects()
     {
-        GameObject mg = new GameObject("MG"), objects = new GameObject("Objects");
-        GameObject host = new GameObject("Lisence");
-        host.SetActive(false);
-        LisenceMG lisence = host.AddComponent<LisenceMG>();
-        lisence.Url = "http://licence.example/lisence/check";
-        lisence.Name = "MusicBox";
-        int from = Server.Requests.Count;
-        host.SetActive(true);
+        // The licence server refuses; so does any path no route serves (404), wherever the URL points.
+        foreach (string url in new[] { "http://licence.example/lisence/check", "http://auth.example/api/verify" })
+        {
+            GameObject mg = new GameObject("MG"), objects = new GameObject("Objects");
+            GameObject host = new GameObject("Lisence");
+            host.SetActive(false);
+            LisenceMG lisence = host.AddComponent<LisenceMG>();
+            lisence.Url = url;
+            lisence.Name = "MusicBox";
+            int from = Server.Requests.Count;
+            host.SetActive(true);
 
-        Assert.True(EngineLoop.RunUntil(() => !mg.activeSelf));
-        Assert.False(objects.activeSelf);
-        Received asked = Since(from).Single();
-        Assert.Equal("/lisence/check", asked.Path);
-        Assert.Equal("MusicBox", HttpUtility.ParseQueryString(asked.Body)["名称"]);
+            Assert.True(EngineLoop.RunUntil(() => !mg.activeSelf));
+            Assert.False(objects.activeSelf);
+            Received asked = Since(from).Single();
+            Assert.Equal(new System.Uri(url).AbsolutePath, asked.Path);
+            Assert.Equal("MusicBox", HttpUtility.ParseQueryString(asked.Body)["名称"]);
+            Object.DestroyImmediate(mg);
+            Object.DestroyImmediate(objects);
+            Object.DestroyImmediate(host);
+        }
     }
 
     [Fact]

@@ -83,6 +83,9 @@ namespace StandIn.Server
 
         public decimal BalanceOf(string token) { lock (m_Lock) return m_Users.First(u => u.Token == token).Balance; }
 
+        /// <summary>Gives a user a balance; users start with none, so only a test's own call lets one pay.</summary>
+        public void SetBalance(string token, decimal balance) { lock (m_Lock) m_Users.First(u => u.Token == token).Balance = balance; }
+
         async Task Loop()
         {
             var listener = m_Listener;
@@ -148,7 +151,9 @@ namespace StandIn.Server
                 switch (path)
                 {
                     case "/baby-app/music/mySubList":
-                        return Json(new { code = "100", list = user.Bag.Select(b => new { itemId = int.Parse(b.Key), userCount = b.Value }) });
+                        // What the box named by idx already holds is not in the bag.
+                        var inBox = Boxes.TryGetValue(form["idx"] ?? "", out var held) && held.Length > 0 ? Used(JsonNode.Parse(held)) : new List<string>();
+                        return Json(new { code = "100", list = user.Bag.Select(b => new { itemId = int.Parse(b.Key), userCount = Math.Max(0, b.Value - inBox.Count(id => id == b.Key)) }) });
                     case "/baby-app/music/buySub":
                         return BuySub(user, form["id"], int.Parse(form["number"] ?? "0"));
                     case "/baby-app/music/saveBox":
@@ -156,6 +161,9 @@ namespace StandIn.Server
                     case "/baby-app/music/boxing":
                         if (!Boxes.TryGetValue(form["idx"] ?? "", out var saved) || saved.Length == 0)
                             return Json(new { code = "101", msg = "nothing saved in this box" });
+                        decimal boxing = m_Meta["BoxingPrice"].GetValue<decimal>();
+                        if (user.Balance < boxing) return Json(new { code = "172", msg = "balance too low" });
+                        user.Balance -= boxing;
                         Boxed[form["idx"]] = form.AllKeys.ToDictionary(k => k, k => form[k]);
                         return Json(new { code = "100", msg = "ok" });
                     case "/backend-app/musicGiftScenes/getJson":
@@ -167,9 +175,9 @@ namespace StandIn.Server
                 }
                 status = 404; return Array.Empty<byte>();
             }
-            // Anything else is for the stats server, which keeps what it is sent.
-            Stats.Add(r);
-            return Json(new { code = "100" });
+            // The stats server keeps what DataAnalysis posts to it (AppConst.DataAnalysisHttpPre + "SceneEnter").
+            if (path == "/SceneEnter") { Stats.Add(r); return Json(new { code = "100" }); }
+            status = 404; return Array.Empty<byte>();
         }
 
         byte[] Version(string version, string kind)
@@ -198,12 +206,7 @@ namespace StandIn.Server
         {
             string idx = body["idx"].ToString(), boxjson = (string)body["boxjson"];
             bool buy = (bool)body["saveStatus"];
-            var box = JsonNode.Parse(boxjson);
-            var used = new List<string>();
-            if (box["Platform"] != null) used.Add((string)box["Platform"]["ID"]);
-            if (!string.IsNullOrEmpty((string)box["Env"])) used.Add((string)box["Env"]);
-            foreach (var o in box["Objects"]?.AsArray() ?? new JsonArray()) used.Add((string)o["ID"]);
-            var missing = used.GroupBy(id => id)
+            var missing = Used(JsonNode.Parse(boxjson)).GroupBy(id => id)
                 .Select(g => new { itemId = int.Parse(g.Key), number = g.Count() - user.Bag.GetValueOrDefault(g.Key), uPrice = m_Prices.GetValueOrDefault(g.Key) })
                 .Where(m => m.number > 0)
                 .Select(m => new { m.itemId, m.uPrice, m.number, price = m.uPrice * m.number }).ToList();
@@ -215,6 +218,16 @@ namespace StandIn.Server
             foreach (var m in missing) user.Bag[m.itemId.ToString()] = user.Bag.GetValueOrDefault(m.itemId.ToString()) + m.number;
             Boxes[idx] = boxjson;
             return Json(new { code = "100", boxingPrice = m_Meta["BoxingPrice"].GetValue<decimal>() });
+        }
+
+        /// <summary>The parts a box's layout uses: base, backdrop, objects.</summary>
+        static List<string> Used(JsonNode box)
+        {
+            var used = new List<string>();
+            if (box["Platform"] != null) used.Add((string)box["Platform"]["ID"]);
+            if (!string.IsNullOrEmpty((string)box["Env"])) used.Add((string)box["Env"]);
+            foreach (var o in box["Objects"]?.AsArray() ?? new JsonArray()) used.Add((string)o["ID"]);
+            return used;
         }
 
         /// <summary>A tiny valid WAV: 0.1 s of 8 kHz 8-bit mono silence.</summary>
