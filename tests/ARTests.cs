@@ -115,12 +115,14 @@ public class ARTests : EngineTest
         Assert.True(platform.position.x > 0.1f);
         EditorScene.Lift();
 
-        // A tap on nothing deselects; a drag then orbits the camera again.
+        // A tap on nothing deselects; a drag then only orbits the camera again.
         Touch(new Vector2(5, 5));
+        Vector3 placed = platform.position;
         EditorScene.Fingers(new Vector2(5, 5));
         EditorScene.Fingers(new Vector2(45, 5));
         Assert.True(m.GetComponent<CameraCtl>().enabled);
         Assert.NotEqual(camAt, cam.transform.position);
+        Assert.Equal(placed, platform.position);
     }
 
     [Fact]

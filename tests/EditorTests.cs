@@ -175,6 +175,10 @@ public class EditorTests : EngineTest
         Assert.Same(s.Editor._used_Env_Obj.transform, GameObject.Find("Box/Model/Env").transform.Cast<Transform>().Single());
         Assert.NotNull(s.Editor._used_Env_Obj.GetComponent<SkyBoxUtil>());
         Assert.Equal(new[] { 1, -1 }, Nums("6001", "6002"));
+
+        // The backdrop surrounds the camera; a tap still reaches the base inside it.
+        s.Tap(s.ScreenOf(new Vector3(-0.4f, 0.5f, -0.4f)));
+        Assert.Same(Part("1002"), s.Editor.CurrSelect);
     }
 
     [Fact]

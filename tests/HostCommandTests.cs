@@ -26,6 +26,7 @@ public class HostCommandTests : EngineTest
     [Fact]
     public void SessionCommandsSetTheSessionData()
     {
+        Send("BackRecorderFin", "r.wav");           // throws outside the editor: logged, the next lines still arrive
         Send("Init", "49172");
         Send("SetToken", "tk");
         Send("IsARInstall", "NO");

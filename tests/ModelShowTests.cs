@@ -51,19 +51,18 @@ public class ModelShowTests : EngineTest
         return found;
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void TheModelLoadsTurnsByItselfByDragAndPinchesWithinLimits(bool guideDone)
+    static int Guides(GameObject canvas) { return canvas.transform.Cast<Transform>().Count(c => c.name == "guide(Clone)"); }
+
+    [Fact]
+    public void TheModelLoadsTurnsByItselfByDragAndPinchesWithinLimits()
     {
-        if (guideDone) PlayerPrefs.SetInt("GuideFinish", 1);
         int from = Server.Requests.Count;
         Open<ModelShowMG>("Bear");
         Transform model = Model();
         Assert.Equal("Bear(Clone)", model.name);
         Assert.NotNull(model.GetComponent<ModelShowFinger>());
         Assert.False(m_Loading.activeSelf);
-        Assert.Equal(guideDone ? 0 : 1, m_Canvas.transform.Cast<Transform>().Count(c => c.name == "guide(Clone)"));
+        Assert.Equal(1, Guides(m_Canvas));             // the guide shows until it is finished
         Assert.True(EngineLoop.RunUntil(() => m_Bg.texture != null));
         Assert.Contains(Server.Requests.Skip(from), r => r.Path == "/video/app/Bear.png");
 
@@ -89,8 +88,10 @@ public class ModelShowTests : EngineTest
     [Fact]
     public void AMissingModelShowsTheTipForTwoSecondsAndBackLeaves()
     {
+        PlayerPrefs.SetInt("GuideFinish", 1);
         ModelShowMG mg = Open<ModelShowMG>("");
         Assert.True(EngineLoop.RunUntil(() => m_Tip.activeSelf));
+        Assert.Equal(0, Guides(m_Canvas));
         Assert.Equal("加载模型失败", m_Tip.GetComponentInChildren<Text>().text);
         Assert.False(m_Loading.activeSelf);
         Assert.Equal(0, m_Parent.transform.childCount);

@@ -94,9 +94,11 @@ public class NetworkTests : EngineTest
         Assert.Contains("\"Detail\"", answers[0].Result);
         Assert.Contains("\"itemId\":1001", answers[1].Result);
         Assert.Contains("\"itemId\":1001", answers[2].Result);
-        Assert.Equal(new[] { "/box/BoxDetail", "/baby-app/music/mySubList", "/baby-app/music/mySubList" }, Since(from).Select(r => r.Path));
-        Assert.Equal(new[] { null, "Bearer token-49172", "Bearer token-49172" }, Since(from).Select(r => r.Authorization));
-        Assert.Equal("{}", Since(from)[2].Body);
+        // Only these paths: a file or a report an earlier test asked for may still arrive.
+        var asked = Since(from).Where(r => r.Path.StartsWith("/b")).ToList();
+        Assert.Equal(new[] { "/box/BoxDetail", "/baby-app/music/mySubList", "/baby-app/music/mySubList" }, asked.Select(r => r.Path));
+        Assert.Equal(new[] { null, "Bearer token-49172", "Bearer token-49172" }, asked.Select(r => r.Authorization));
+        Assert.Equal("{}", asked[2].Body);
     }
 
     [Fact]
@@ -130,8 +132,7 @@ public class NetworkTests : EngineTest
 
             Assert.True(EngineLoop.RunUntil(() => !mg.activeSelf));
             Assert.False(objects.activeSelf);
-            Received asked = Since(from).Single();
-            Assert.Equal(new System.Uri(url).AbsolutePath, asked.Path);
+            Received asked = Since(from).Single(r => r.Path == new System.Uri(url).AbsolutePath);
             Assert.Equal("MusicBox", HttpUtility.ParseQueryString(asked.Body)["名称"]);
             Object.DestroyImmediate(mg);
             Object.DestroyImmediate(objects);

@@ -208,6 +208,14 @@ namespace Lean.Touch
             if (RequiredSelectable != null && !RequiredSelectable.IsSelected) return new List<LeanFinger>();
             return LeanTouch.Fingers.Where(f => !(IgnoreStartedOverGui && f.StartedOverGui) && !(ignoreUpFingers && f.Up)).ToList();
         }
+
+        /// <summary>The fingers for a drag, pinch or twist: with no RequiredSelectable set, the
+        /// LeanSelectable of the component's own object must be selected.</summary>
+        internal List<LeanFinger> UpdateAndGetFingers(Component owner)
+        {
+            if (RequiredSelectable == null) RequiredSelectable = owner.GetComponent<LeanSelectable>();
+            return UpdateAndGetFingers();
+        }
     }
 
     /// <summary>Moves the object across the screen with the fingers' movement.</summary>
@@ -218,7 +226,7 @@ namespace Lean.Touch
 
         protected virtual void Update()
         {
-            Vector2 delta = LeanGesture.GetScreenDelta(Use.UpdateAndGetFingers());
+            Vector2 delta = LeanGesture.GetScreenDelta(Use.UpdateAndGetFingers(this));
             if (delta != Vector2.zero) Translate(delta);
         }
 
@@ -239,7 +247,7 @@ namespace Lean.Touch
 
         protected virtual void Update()
         {
-            float scale = LeanGesture.GetPinchScale(Use.UpdateAndGetFingers());
+            float scale = LeanGesture.GetPinchScale(Use.UpdateAndGetFingers(this));
             if (scale != 1f) transform.localScale *= scale;
         }
     }
@@ -251,7 +259,7 @@ namespace Lean.Touch
 
         protected virtual void Update()
         {
-            float degrees = LeanGesture.GetTwistDegrees(Use.UpdateAndGetFingers());
+            float degrees = LeanGesture.GetTwistDegrees(Use.UpdateAndGetFingers(this));
             Camera cam = Camera.main;
             if (degrees != 0f && cam != null) transform.Rotate(cam.transform.forward, degrees, Space.World);
         }

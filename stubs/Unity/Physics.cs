@@ -39,10 +39,11 @@ namespace UnityEngine
             return new Bounds((lo + hi) * 0.5f, hi - lo);
         }
 
-        /// <summary>Slab test; the distance along the ray to the box, 0 when the origin is inside.</summary>
+        /// <summary>Slab test; the distance along the ray to the box. A ray that starts inside the box
+        /// (or passes it behind its origin) does not hit it, as in Unity.</summary>
         internal bool IntersectRay(Ray ray, out float distance)
         {
-            float tmin = 0f, tmax = float.MaxValue;
+            float tmin = float.MinValue, tmax = float.MaxValue;
             distance = 0f;
             for (int i = 0; i < 3; i++)
             {
@@ -59,7 +60,7 @@ namespace UnityEngine
                 if (tmin > tmax) return false;
             }
             distance = tmin;
-            return true;
+            return tmin >= 0f;
         }
     }
 

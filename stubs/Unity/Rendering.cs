@@ -175,7 +175,7 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        /// <summary>Reads the size of PNG or JPEG data and keeps it; other data fails, as Unity's does.</summary>
+        /// <summary>Reads the size of PNG data and keeps it; other data fails.</summary>
         public bool LoadImage(byte[] data)
         {
             if (!ImageSize(data, out int w, out int h)) return false;
@@ -192,19 +192,6 @@ namespace UnityEngine
                 w = d[16] << 24 | d[17] << 16 | d[18] << 8 | d[19];
                 h = d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23];
                 return true;
-            }
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8) return false;
-            for (int i = 2; i + 9 < d.Length;)
-            {
-                if (d[i] != 0xFF) return false;
-                int marker = d[i + 1], len = d[i + 2] << 8 | d[i + 3];
-                if (marker >= 0xC0 && marker <= 0xC3)
-                {
-                    h = d[i + 5] << 8 | d[i + 6];
-                    w = d[i + 7] << 8 | d[i + 8];
-                    return true;
-                }
-                i += 2 + len;
             }
             return false;
         }
@@ -303,25 +290,11 @@ namespace UnityEngine
             return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
         }
 
-        /// <summary>Reads #RGB, #RGBA, #RRGGBB, #RRGGBBAA or a colour name Unity knows.</summary>
+        /// <summary>Reads #RGB, #RGBA, #RRGGBB or #RRGGBBAA.</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0, 0, 0, 1);
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            if (htmlString[0] != '#')
-            {
-                switch (htmlString.ToLowerInvariant())
-                {
-                    case "red": color = Color.red; return true;
-                    case "green": color = Color.green; return true;
-                    case "blue": color = Color.blue; return true;
-                    case "white": color = Color.white; return true;
-                    case "black": color = Color.black; return true;
-                    case "yellow": color = Color.yellow; return true;
-                    case "grey": case "gray": color = Color.gray; return true;
-                    default: return false;
-                }
-            }
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#') return false;
             string hex = htmlString.Substring(1);
             if (hex.Length == 3 || hex.Length == 4) hex = string.Concat(hex.Select(ch => new string(ch, 2)));
             if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v)) return false;

@@ -70,7 +70,6 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         readonly List<Toggle> m_Toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
 
         internal void Register(Toggle t) { if (!m_Toggles.Contains(t)) m_Toggles.Add(t); }
         internal void Unregister(Toggle t) { m_Toggles.Remove(t); }
@@ -104,14 +103,14 @@ namespace UnityEngine.UI
         }
 
         /// <summary>A new value raises onValueChanged; in a group, turning one on turns the others off,
-        /// and the last one on stays on unless the group allows switching off.</summary>
+        /// and the last one on stays on.</summary>
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
                 if (m_IsOn == value) return;
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
+                if (!value && m_Group != null && !m_Group.AnyOtherOn(this)) return;
                 m_IsOn = value;
                 if (value) m_Group?.NotifyToggleOn(this);
                 onValueChanged.Invoke(m_IsOn);
@@ -125,18 +124,15 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         float m_Value;
-        public float minValue { get; set; }
         public float maxValue { get; set; } = 1f;
-        public bool wholeNumbers { get; set; }
 
-        /// <summary>Clamped to minValue..maxValue (and rounded with wholeNumbers); a change raises onValueChanged.</summary>
+        /// <summary>Clamped to 0..maxValue; a change raises onValueChanged.</summary>
         public virtual float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
+                float v = Mathf.Clamp(value, 0f, maxValue);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);

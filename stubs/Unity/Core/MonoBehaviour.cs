@@ -9,12 +9,6 @@ namespace UnityEngine
 {
     public class YieldInstruction { }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         volatile bool m_Done;
@@ -35,7 +29,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal readonly MonoBehaviour m_Owner;
         internal object m_Wait;
-        internal float m_WaitUntil;
         internal bool m_Done;
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_Owner = owner; m_Stack.Push(routine); }
 
@@ -43,7 +36,6 @@ namespace UnityEngine
         {
             switch (m_Wait)
             {
-                case WaitForSeconds _: return Time.time >= m_WaitUntil;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine c: return c.m_Done;
                 default: return true;
@@ -68,7 +60,6 @@ namespace UnityEngine
                 if (!more) { m_Stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator nested) { m_Stack.Push(nested); continue; }
-                if (y is WaitForSeconds w) m_WaitUntil = Time.time + w.m_Seconds;
                 if (y is AsyncOperation op && op.isDone) continue;
                 m_Wait = y;
                 return;

@@ -213,7 +213,9 @@ namespace UnityEngine
                 if (m == null) continue;
                 received = true;
                 int n = m.GetParameters().Length;
-                m.Invoke(mb, n == 0 ? null : new[] { value });
+                // A receiver's exception is logged, as Unity does, and the sender goes on.
+                try { m.Invoke(mb, n == 0 ? null : new[] { value }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
@@ -308,6 +310,5 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 }
