@@ -161,9 +161,7 @@ namespace StandIn.Server
                     case "/baby-app/music/boxing":
                         if (!Boxes.TryGetValue(form["idx"] ?? "", out var saved) || saved.Length == 0)
                             return Json(new { code = "101", msg = "nothing saved in this box" });
-                        decimal boxing = m_Meta["BoxingPrice"].GetValue<decimal>();
-                        if (user.Balance < boxing) return Json(new { code = "172", msg = "balance too low" });
-                        user.Balance -= boxing;
+                        if (!Pay(user, BoxingPrice)) return BalanceTooLow();
                         Boxed[form["idx"]] = form.AllKeys.ToDictionary(k => k, k => form[k]);
                         return Json(new { code = "100", msg = "ok" });
                     case "/backend-app/musicGiftScenes/getJson":
@@ -191,8 +189,7 @@ namespace StandIn.Server
         {
             if (id == null || !m_Prices.TryGetValue(id, out var price) || number < 1)
                 return Json(new { code = "101", msg = "no such part" });
-            if (user.Balance < price * number) return Json(new { code = "172", msg = "balance too low" });
-            user.Balance -= price * number;
+            if (!Pay(user, price * number)) return BalanceTooLow();
             user.Bag[id] = user.Bag.GetValueOrDefault(id) + number;
             return Json(new { code = "100", msg = "ok" });
         }
@@ -213,12 +210,23 @@ namespace StandIn.Server
             decimal total = missing.Sum(m => m.price);
             if (missing.Count > 0 && !buy)
                 return Json(new { code = "171", balance = user.Balance, totlPrice = total, buyList = missing });
-            if (user.Balance < total) return Json(new { code = "172", msg = "balance too low" });
-            user.Balance -= total;
+            if (!Pay(user, total)) return BalanceTooLow();
             foreach (var m in missing) user.Bag[m.itemId.ToString()] = user.Bag.GetValueOrDefault(m.itemId.ToString()) + m.number;
             Boxes[idx] = boxjson;
-            return Json(new { code = "100", boxingPrice = m_Meta["BoxingPrice"].GetValue<decimal>() });
+            return Json(new { code = "100", boxingPrice = BoxingPrice });
         }
+
+        decimal BoxingPrice => m_Meta["BoxingPrice"].GetValue<decimal>();
+
+        /// <summary>Takes the amount from the balance; false, taking nothing, when the balance can't cover it.</summary>
+        static bool Pay(User user, decimal amount)
+        {
+            if (user.Balance < amount) return false;
+            user.Balance -= amount;
+            return true;
+        }
+
+        static byte[] BalanceTooLow() => Json(new { code = "172", msg = "balance too low" });
 
         /// <summary>The parts a box's layout uses: base, backdrop, objects.</summary>
         static List<string> Used(JsonNode box)
