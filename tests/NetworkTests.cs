@@ -56,6 +56,31 @@ public class NetworkTests : EngineTest
     }
 
     [Fact]
+    public void ConfigsThatCannotBeSavedAreUsedAndDownloadedAgainNextRun()
+    {
+        // A folder where the files go makes their writes fail.
+        string itemFile = Application.persistentDataPath + "/ItemList.json", audioFile = Application.persistentDataPath + "/AudioList.json";
+        Directory.CreateDirectory(itemFile);
+        Directory.CreateDirectory(audioFile);
+        var items = new ItemConfigCtl();
+        var audios = new AudioConfigCtl();
+        int finished = 0;
+        items.Init(() => finished++);
+        audios.Init(() => finished++);
+        Assert.True(EngineLoop.RunUntil(() => finished == 2));
+        Assert.Equal("Tree", items.GetConfigByID("3001").Name);
+
+        Directory.Delete(itemFile);
+        Directory.Delete(audioFile);
+        int from = Server.Requests.Count;
+        items.Init(() => finished++);
+        audios.Init(() => finished++);
+        Assert.True(EngineLoop.RunUntil(() => finished == 4));
+        Assert.Equal(new[] { "/box/ItemList", "/box/AudioList", "/MusicBoxConfig/Prod/ItemList_2.json", "/MusicBoxConfig/Prod/AudioList_2.json" },
+            Since(from).Select(r => r.Path));
+    }
+
+    [Fact]
     public void NetHttpSendsOneRequestAtATimeInVisitOrderAndReportsFailures()
     {
         NetHttp net = Single<NetHttp, ScriptMGCreator<NetHttp>>.Ins;

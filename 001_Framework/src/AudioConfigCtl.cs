@@ -135,6 +135,7 @@ public class AudioConfigCtl
 
         string FilePath = Application.persistentDataPath + "/AudioList.json";
 
+        bool Saved = true;
         try
         {
             FileStream Fs = File.Create(FilePath);
@@ -143,6 +144,7 @@ public class AudioConfigCtl
         }
         catch (System.Exception e)
         {
+            Saved = false;
             PlayerPrefs.DeleteKey("AudioVersion");
             DebugEx.Error("Fail Write File: " + FilePath + ",Exception : " + e.Message);
             TraceLog.Instance.Log("Fail Write File: " + FilePath + ",Exception : " + e.Message, LogLevel.Error);
@@ -152,7 +154,11 @@ public class AudioConfigCtl
         Single<Data>.Ins.AudioConfigList = JsonMapper.ToObject<AudioConfigList>(JsonStr);
         ParseItemConfig(Single<Data>.Ins.AudioConfigList);
 
-        PlayerPrefs.SetString("AudioVersion", m_Version);
+        // Without the file the version stays unset, so the next launch downloads again.
+        if (Saved)
+        {
+            PlayerPrefs.SetString("AudioVersion", m_Version);
+        }
         if (m_OnFinishFunc != null)
         {
             m_OnFinishFunc();

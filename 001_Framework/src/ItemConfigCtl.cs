@@ -155,6 +155,7 @@ public class ItemConfigCtl
 
         string FilePath = Application.persistentDataPath + "/ItemList.json";
 
+        bool Saved = true;
         try
         {
             FileStream Fs = File.Create(FilePath);
@@ -163,6 +164,7 @@ public class ItemConfigCtl
         }
         catch (System.Exception e)
         {
+            Saved = false;
             PlayerPrefs.DeleteKey("ItemVersion");
             DebugEx.Error("Fail Write File: " + FilePath + ",Exception : " + e.Message);
             TraceLog.Instance.Log("Fail Write File: " + FilePath + ",Exception : " + e.Message, LogLevel.Error);
@@ -172,7 +174,11 @@ public class ItemConfigCtl
         Single<Data>.Ins.ItemConfigList = JsonMapper.ToObject<ItemConfigList>(JsonStr);
         ParseItemConfig(Single<Data>.Ins.ItemConfigList);
 
-        PlayerPrefs.SetString("ItemVersion", m_Version);
+        // Without the file the version stays unset, so the next launch downloads again.
+        if (Saved)
+        {
+            PlayerPrefs.SetString("ItemVersion", m_Version);
+        }
         if (m_OnFinishFunc != null)
         {
             m_OnFinishFunc();
