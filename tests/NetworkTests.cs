@@ -45,6 +45,13 @@ public class NetworkTests : EngineTest
         Assert.Equal(new[] { "801", "802" }, audios.GetListBySort("BGM").Select(c => c.ID));
         Assert.Equal("mix_903.wav", audios.GetConfigByID("903").FileName);
 
+        // No network: the cached files are read all the same.
+        System.Environment.SetEnvironmentVariable("UNITY_WEB_BASE", "http://127.0.0.1:1");
+        items.Init(() => finished++);
+        audios.Init(() => finished++);
+        Assert.True(EngineLoop.RunUntil(() => finished == 6));
+        System.Environment.SetEnvironmentVariable("UNITY_WEB_BASE", Server.BaseUrl);
+
         // A missing cache clears the version key, so the next run downloads again; no callback.
         File.Delete(Application.persistentDataPath + "/ItemList.json");
         File.Delete(Application.persistentDataPath + "/AudioList.json");
@@ -52,7 +59,7 @@ public class NetworkTests : EngineTest
         audios.Init(() => finished++);
         Assert.True(EngineLoop.RunUntil(() => !PlayerPrefs.HasKey("ItemVersion") && !PlayerPrefs.HasKey("AudioVersion")));
         EngineLoop.Run(3);
-        Assert.Equal(4, finished);
+        Assert.Equal(6, finished);
     }
 
     [Fact]

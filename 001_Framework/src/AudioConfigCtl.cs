@@ -77,6 +77,7 @@ public class AudioConfigCtl
 
             PlayerPrefs.DeleteKey("AudioVersion");
             Debug.LogError("Query Error " + ResData["ErrorDes"].ToString());
+            Load();
         }
     }
 
@@ -84,6 +85,7 @@ public class AudioConfigCtl
     {
         Debug.LogError(_Obj as string);
         TraceLog.Instance.Log(_Obj as string, LogLevel.Error);
+        Load();
     }
 
     private void Load()

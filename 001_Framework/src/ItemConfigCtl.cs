@@ -94,6 +94,7 @@ public class ItemConfigCtl
             {
                 PlayerPrefs.DeleteKey("ItemVersion");
                 Debug.LogError("Query Error " + ResData["ErrorDes"].ToString());
+                Load();
             }
         }
         ResData.Clear();
@@ -103,6 +104,7 @@ public class ItemConfigCtl
     {
         Debug.LogError(_Obj as string);
         TraceLog.Instance.Log(_Obj as string, LogLevel.Error);
+        Load();
     }
 
     private void Load()
