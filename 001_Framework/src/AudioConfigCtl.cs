@@ -95,12 +95,14 @@ public class AudioConfigCtl
         try
         {
             //获取流文件  
-            StreamReader sr = File.OpenText(FilePath);
-            JsonReader reader = new JsonReader(sr);
-            Single<Data>.Ins.AudioConfigList = JsonMapper.ToObject<AudioConfigList>(reader);
-            //读取关闭  
-            reader.Close();
-            sr.Close();
+            using (StreamReader sr = File.OpenText(FilePath))
+            {
+                JsonReader reader = new JsonReader(sr);
+                Single<Data>.Ins.AudioConfigList = JsonMapper.ToObject<AudioConfigList>(reader);
+                //读取关闭  
+                reader.Close();
+                sr.Close();
+            }
         }
         catch (FileNotFoundException e)
         {
@@ -140,9 +142,11 @@ public class AudioConfigCtl
         bool Saved = true;
         try
         {
-            FileStream Fs = File.Create(FilePath);
-            Fs.Write(Request.downloadHandler.data, 0, Request.downloadHandler.data.Length);
-            Fs.Close();
+            using (FileStream Fs = File.Create(FilePath))
+            {
+                Fs.Write(Request.downloadHandler.data, 0, Request.downloadHandler.data.Length);
+                Fs.Close();
+            }
         }
         catch (System.Exception e)
         {

@@ -123,9 +123,11 @@ public class IconCtrl : MonoBehaviour
 
         try
         {
-            var fs = System.IO.File.Create(path);
-            fs.Write(bytes, 0, bytes.Length);
-            fs.Close();
+            using (var fs = System.IO.File.Create(path))
+            {
+                fs.Write(bytes, 0, bytes.Length);
+                fs.Close();
+            }
         }
         catch (System.Exception e)
         {

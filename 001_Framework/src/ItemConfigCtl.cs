@@ -114,12 +114,14 @@ public class ItemConfigCtl
         try
         {
             //获取流文件  
-            StreamReader sr = File.OpenText(FilePath);
-            JsonReader reader = new JsonReader(sr);
-            Single<Data>.Ins.ItemConfigList = JsonMapper.ToObject<ItemConfigList>(reader);
-            //读取关闭  
-            reader.Close();
-            sr.Close();
+            using (StreamReader sr = File.OpenText(FilePath))
+            {
+                JsonReader reader = new JsonReader(sr);
+                Single<Data>.Ins.ItemConfigList = JsonMapper.ToObject<ItemConfigList>(reader);
+                //读取关闭  
+                reader.Close();
+                sr.Close();
+            }
         }
         catch (FileNotFoundException e)
         {
@@ -160,9 +162,11 @@ public class ItemConfigCtl
         bool Saved = true;
         try
         {
-            FileStream Fs = File.Create(FilePath);
-            Fs.Write(Request.downloadHandler.data, 0, Request.downloadHandler.data.Length);
-            Fs.Close();
+            using (FileStream Fs = File.Create(FilePath))
+            {
+                Fs.Write(Request.downloadHandler.data, 0, Request.downloadHandler.data.Length);
+                Fs.Close();
+            }
         }
         catch (System.Exception e)
         {
