@@ -56,24 +56,26 @@ public class IconCtrl : MonoBehaviour
     public IEnumerator RequestIcon()
     {
         
-        UnityWebRequest iconRequest = UnityWebRequest.Get(IconUrl);
-        iconRequest.timeout = 5;
-        yield return iconRequest.SendWebRequest();
-        if (iconRequest.result != UnityWebRequest.Result.Success)
+        using (UnityWebRequest iconRequest = UnityWebRequest.Get(IconUrl))
         {
-            TraceLog.Instance.Log(IconUrl + " download error : " + iconRequest.error, LogLevel.Error);
-            yield break;
-        }
-        byte[] results = iconRequest.downloadHandler.data;
-        // LoadImage resizes the texture to the decoded image, so the 0x0 size is only a
-        // placeholder.
-        Texture2D t = new Texture2D(0, 0);
-        t.LoadImage(results);
-        raw_image.texture = t;
+            iconRequest.timeout = 5;
+            yield return iconRequest.SendWebRequest();
+            if (iconRequest.result != UnityWebRequest.Result.Success)
+            {
+                TraceLog.Instance.Log(IconUrl + " download error : " + iconRequest.error, LogLevel.Error);
+                yield break;
+            }
+            byte[] results = iconRequest.downloadHandler.data;
+            // LoadImage resizes the texture to the decoded image, so the 0x0 size is only a
+            // placeholder.
+            Texture2D t = new Texture2D(0, 0);
+            t.LoadImage(results);
+            raw_image.texture = t;
 
-        // Saved after display, so a failed write still shows the icon but it is downloaded again
-        // next time.
-        SaveFileByte(results);
+            // Saved after display, so a failed write still shows the icon but it is downloaded again
+            // next time.
+            SaveFileByte(results);
+        }
     }
 
 
