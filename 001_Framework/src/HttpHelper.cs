@@ -76,9 +76,8 @@ public class HttpHelper : MonoBehaviour
     }
     IEnumerator _PostJson(string url, string json, OnNetRes onRes, string token = "")
     {
-        // Encoding.Default depends on the platform, so non-ASCII JSON may be sent in different
-        // bytes on different devices.
-        byte[] jsonByte = Encoding.Default.GetBytes(json);
+        // JSON is sent as UTF-8 on every platform.
+        byte[] jsonByte = Encoding.UTF8.GetBytes(json);
 
         using (UnityWebRequest request = new UnityWebRequest(url, "POST"))
         {
