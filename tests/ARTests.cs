@@ -158,6 +158,29 @@ public class ARTests : EngineTest
         EditorScene.Lift();
     }
 
+    /// <summary>The virtual box opens box 906 (a 1001 base) with these objects and music.</summary>
+    static Transform OpenVirtualBox(string objects, string music)
+    {
+        Server.Boxes["906"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
+            + "\"Objects\":[" + objects + "],\"Music\":{\"BGM\":\"\",\"Record\":\"\"," + music + "}}";
+        OpenVirtual();
+        GameDataManager.BoxID = "906";
+        return Wait(() => GameObject.Find("Box")?.transform);
+    }
+
+    [Fact]
+    public void AVirtualBoxDecorationWithNoItemConfigLeavesTheOthersAndTheDrag()
+    {
+        try
+        {
+            Transform box = OpenVirtualBox("{\"ID\":\"9999\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"},"
+                + "{\"ID\":\"2001\",\"Position\":\"(0,0.2,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"}", "\"Sort\":\"\",\"MixAudios\":[]");
+            Wait(() => box.Find("Model/Platform/1001/Objects/2001"));
+            Assert.NotNull(box.Find("Model/Platform").GetComponent<LeanSelectableByFinger>());
+        }
+        finally { Server.Boxes.Remove("906"); }
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

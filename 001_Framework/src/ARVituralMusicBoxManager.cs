@@ -283,6 +283,11 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         {
             var objectItem = m_MBJsonData.Objects[i];
             ItemConfig itemConfig = Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.ItemConfigCtl.GetConfigByID(objectItem.ID);
+            if (itemConfig == null)
+            {
+                TraceLog.Instance.Log("[ARVituralManager] CombineMusicObjects Object Config ID is Not Exist : " + objectItem.ID, LogLevel.Error);
+                continue;
+            }
 
             // Every decoration loads on its own, and completion order is not fixed. A failed
             // decoration is only logged and the rest still appear.
