@@ -181,6 +181,18 @@ public class ARTests : EngineTest
         finally { Server.Boxes.Remove("906"); }
     }
 
+    [Fact]
+    public void AVirtualBoxMixLayerWithNoAudioConfigLetsTheOthersPlay()
+    {
+        try
+        {
+            Transform box = OpenVirtualBox("", "\"Sort\":\"MixAudios\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"9998\",\"Volumn\":\"0.5\"}]");
+            AudioSource piano = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
+            Assert.True(EngineLoop.RunUntil(() => piano.isPlaying));
+        }
+        finally { Server.Boxes.Remove("906"); }
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -371,7 +371,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
 
     /// <summary>
     /// Counts mix layers that have finished loading, whether they succeeded or failed. Every layer
-    /// starts together once the count reaches the number of configured layers.
+    /// starts together once the count reaches the number of layers that have a config.
     /// </summary>
     int LoadMixAudioCount;
     List<AudioUtil> mixAudioSource;
@@ -397,8 +397,8 @@ public class ARVituralMusicBoxManager: MonoBehaviour
             MixAudioItem mixAudioItem = m_MBJsonData.Music.MixAudios[i];
             AudioConfig audioConfig = Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.AudioConfigCtl.GetConfigByID(mixAudioItem.ID);
 
-            // A layer whose ID has no config never fires a load callback. The count is compared
-            // with MixAudios.Count, so in that case the layers that did load never start.
+            // A layer whose ID has no config never fires a load callback, so the count is compared
+            // with the layers added to mixAudioSource, not with MixAudios.Count.
             if (audioConfig != null)
             {
                 GameObject mixAudioGo = new GameObject(audioConfig.ID);
@@ -443,7 +443,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         LoadMixAudioCount++;
         // Playback waits for the last callback so that all layers begin in sync. For example, with
         // 3 layers, the third callback calls Play on all of them.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (LoadMixAudioCount >= mixAudioSource.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
@@ -458,7 +458,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         LoadMixAudioCount++;
         // A failed load is counted the same as a success so the other layers are not held back.
         // The failed one is still in the list and gets Play called on it too.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (LoadMixAudioCount >= mixAudioSource.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
