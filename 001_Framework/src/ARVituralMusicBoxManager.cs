@@ -207,9 +207,13 @@ public class ARVituralMusicBoxManager: MonoBehaviour
 
             // The base goes first because the decorations are only created once the base has
             // loaded (see CombineMusicObjects below). Music starts right away and does not wait
-            // for any model.
+            // for any model, but it waits for a base with an item config, whose retry reads the
+            // config again.
             SetMusicBoxPlatform();
-            SetMusic();
+            if (Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.ItemConfigCtl.GetConfigByID(m_MBJsonData.Platform.ID) != null)
+            {
+                SetMusic();
+            }
         }
         catch (Exception e)
         {
