@@ -207,9 +207,13 @@ public class ARVituralMusicBoxManager: MonoBehaviour
 
             // The base goes first because the decorations are only created once the base has
             // loaded (see CombineMusicObjects below). Music starts right away and does not wait
-            // for any model.
+            // for any model, but it waits for a base with an item config, whose retry reads the
+            // config again.
             SetMusicBoxPlatform();
-            SetMusic();
+            if (Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.ItemConfigCtl.GetConfigByID(m_MBJsonData.Platform.ID) != null)
+            {
+                SetMusic();
+            }
         }
         catch (Exception e)
         {
@@ -283,6 +287,11 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         {
             var objectItem = m_MBJsonData.Objects[i];
             ItemConfig itemConfig = Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.ItemConfigCtl.GetConfigByID(objectItem.ID);
+            if (itemConfig == null)
+            {
+                TraceLog.Instance.Log("[ARVituralManager] CombineMusicObjects Object Config ID is Not Exist : " + objectItem.ID, LogLevel.Error);
+                continue;
+            }
 
             // Every decoration loads on its own, and completion order is not fixed. A failed
             // decoration is only logged and the rest still appear.
@@ -366,7 +375,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
 
     /// <summary>
     /// Counts mix layers that have finished loading, whether they succeeded or failed. Every layer
-    /// starts together once the count reaches the number of configured layers.
+    /// starts together once the count reaches the number of layers that have a config.
     /// </summary>
     int LoadMixAudioCount;
     List<AudioUtil> mixAudioSource;
@@ -392,8 +401,8 @@ public class ARVituralMusicBoxManager: MonoBehaviour
             MixAudioItem mixAudioItem = m_MBJsonData.Music.MixAudios[i];
             AudioConfig audioConfig = Framework.Single<Framework.Controller, Framework.NewCreator<Framework.Controller>>.Ins.AudioConfigCtl.GetConfigByID(mixAudioItem.ID);
 
-            // A layer whose ID has no config never fires a load callback. The count is compared
-            // with MixAudios.Count, so in that case the layers that did load never start.
+            // A layer whose ID has no config never fires a load callback, so the count is compared
+            // with the layers added to mixAudioSource, not with MixAudios.Count.
             if (audioConfig != null)
             {
                 GameObject mixAudioGo = new GameObject(audioConfig.ID);
@@ -438,7 +447,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         LoadMixAudioCount++;
         // Playback waits for the last callback so that all layers begin in sync. For example, with
         // 3 layers, the third callback calls Play on all of them.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (LoadMixAudioCount >= mixAudioSource.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
@@ -453,7 +462,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         LoadMixAudioCount++;
         // A failed load is counted the same as a success so the other layers are not held back.
         // The failed one is still in the list and gets Play called on it too.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (LoadMixAudioCount >= mixAudioSource.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
