@@ -233,16 +233,35 @@ public class ViewerTests : EngineTest
     }
 
     [Fact]
-    public void AFailedMixTrackStillLetsTheOthersPlay()
+    public void AFailedOrUnknownMixTrackStillLetsTheOthersPlay()
     {
         Server.MissingClips.Add("mix_902.wav");
+        Server.Boxes["907"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1002\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
+            + "\"Music\":{\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"9997\",\"Volumn\":\"0.5\"},"
+            + "{\"ID\":\"902\",\"Volumn\":\"0.5\"}],\"Record\":\"\"},\"Objects\":[]}";
         try
         {
-            Open("8,t,c");
+            Open("907,t,c");
             AudioSource piano = Wait(() => Find("Music/Audio/901")?.GetComponent<AudioSource>());
             Assert.True(EngineLoop.RunUntil(() => piano.isPlaying));
             Assert.Null(Find("Music/Audio/902").GetComponent<AudioSource>().clip);
         }
-        finally { Server.MissingClips.Remove("mix_902.wav"); }
+        finally { Server.MissingClips.Remove("mix_902.wav"); Server.Boxes.Remove("907"); }
+    }
+
+    [Fact]
+    public void AnObjectWithNoItemConfigIsSkippedAndTheRestAndTheMusicLoad()
+    {
+        Server.Boxes["906"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
+            + "\"Music\":{\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[],\"Record\":\"\"},\"Objects\":["
+            + "{\"ID\":\"9998\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"},"
+            + "{\"ID\":\"3001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"}]}";
+        try
+        {
+            Open("906,t,c");
+            Wait(() => Find("Model/Platform/1001/Objects/3001"));
+            AssertMusic("BGM", "801");
+        }
+        finally { Server.Boxes.Remove("906"); }
     }
 }

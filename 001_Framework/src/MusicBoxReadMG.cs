@@ -343,10 +343,13 @@ public class MusicBoxReadMG : MonoBehaviour
         for (int i = 0; i < m_MBJsonData.Objects.Count; i++)
         {
             var objectItem = m_MBJsonData.Objects[i];
-            // Unlike the platform and environment lookups, this result is used without a null
-            // check.
+            // An object with no config is skipped, so the rest of the box and its music still load.
             var itemConfig = Single<Controller, NewCreator<Controller>>.Ins.ItemConfigCtl.GetConfigByID(objectItem.ID);
-
+            if (itemConfig == null)
+            {
+                TraceLog.Instance.Log("[MusicBoxReadMG] CombineMusicObjects Object Config ID is Not Exist : " + objectItem.ID, LogLevel.Error, true);
+                continue;
+            }
 
             var handle2 = Addressables.InstantiateAsync(itemConfig.Model);
             handle2.Completed += (ret) =>
@@ -498,6 +501,8 @@ public class MusicBoxReadMG : MonoBehaviour
             {
                 TraceLog.Instance.Log("[MusicBoxReadMG] SetMixAudio MixAudioConfig ID is Not Exist", LogLevel.Error, true);
                 Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowTipWindow("音乐加载失败，请退出界面重试", 5);
+                // An entry with no config is counted as reported, so it does not hold back the others.
+                LoadMixAudioCount++;
             }
         }
     }
@@ -542,7 +547,7 @@ public class MusicBoxReadMG : MonoBehaviour
         LoadMixAudioCount++;
 
         // The count is compared to the configured entries, not to mixAudioSource. An entry with no
-        // config never reports back, so with one missing entry this condition is never reached.
+        // config is counted when SetMixAudio skips it.
         if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
