@@ -239,9 +239,9 @@ public class NativeBridge : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            // With fewer than three fields the indexing throws, and the whole Param is used as the
+            // With fewer than three fields the indexing throws, and the first field is used as the
             // box id.
-            SceneMG.LoadReadMusicBox(Param);
+            SceneMG.LoadReadMusicBox(splitResult[0]);
         }
         
     }
@@ -280,11 +280,11 @@ public class NativeBridge : MonoBehaviour
         {
             if (GameDataManager.m_ARMode == ARMode.Real)
             {
-                SceneMG.LoadARMusicBox(Param);
+                SceneMG.LoadARMusicBox(splitResult[0]);
             }
             else
             {
-                SceneMG.LoadVituralMusicBox(Param);
+                SceneMG.LoadVituralMusicBox(splitResult[0]);
             }
         }
 
