@@ -547,8 +547,8 @@ public class MusicBoxReadMG : MonoBehaviour
         LoadMixAudioCount++;
 
         // The count is compared to the configured entries, not to mixAudioSource. An entry with no
-        // config is counted when SetMixAudio skips it.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        // config is counted when SetMixAudio skips it. Nothing starts if the user stopped meanwhile.
+        if (isPlay && LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
@@ -564,7 +564,7 @@ public class MusicBoxReadMG : MonoBehaviour
         LoadMixAudioCount++;
 
         // A failure is counted like a success, so one failed track does not hold back the others.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (isPlay && LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
