@@ -41,7 +41,7 @@ public class MusicBoxReadMG : MonoBehaviour
     /// <summary>
     /// 混合音频配置
     /// </summary>
-    private List<AudioUtil> mixAudioSource;
+    private List<AudioUtil> mixAudioSource = new List<AudioUtil>();
 
     private AudioUtil BGMAU;
 
@@ -684,12 +684,12 @@ public class MusicBoxReadMG : MonoBehaviour
 
         EditorMG._g_Play?.Invoke();
 
-        // Calling this before the config has loaded dereferences m_MBJsonData. Calling it for a
-        // sort whose audio was never created reaches a null BGMAU.
-        switch (m_MBJsonData.Music.Sort)
+        // Before the config has loaded, or for a sort whose audio was never created, there is
+        // nothing to play yet.
+        switch (m_MBJsonData?.Music.Sort)
         {
             case "BGM":
-                BGMAU.Play();
+                BGMAU?.Play();
                 break;
             case "MixAudios":
                 for (int i = 0; i < mixAudioSource.Count; i++)
@@ -698,7 +698,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 }
                 break;
             case "Record":
-                BGMAU.Play();
+                BGMAU?.Play();
                 break;
             default:
                 break;
@@ -720,10 +720,10 @@ public class MusicBoxReadMG : MonoBehaviour
 
         EditorMG._g_Stop?.Invoke();
 
-        switch (m_MBJsonData.Music.Sort)
+        switch (m_MBJsonData?.Music.Sort)
         {
             case "BGM":
-                BGMAU.Stop();
+                BGMAU?.Stop();
                 break;
             case "MixAudios":
                 for (int i = 0; i < mixAudioSource.Count; i++)
@@ -732,7 +732,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 }
                 break;
             case "Record":
-                BGMAU.Stop();
+                BGMAU?.Stop();
                 break;
             default:
                 break;
