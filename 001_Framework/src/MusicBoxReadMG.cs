@@ -141,17 +141,27 @@ public class MusicBoxReadMG : MonoBehaviour
 
                 TraceLog.Instance.Log("[MusicBoxReadMG] RequestMusciBoxConfig 请求返回数据Json" + content, LogLevel.Trace, true);
 
-                JsonData jsonData = JsonMapper.ToObject(content);
+                JsonData jsonData = null;
+                try
+                {
+                    jsonData = JsonMapper.ToObject(content);
+                }
+                catch (System.Exception)
+                {
+                    // A body that is not JSON is handled as an empty one below.
+                }
                 if (jsonData == null)
                 {
                     TraceLog.Instance.Log("[MusicBoxReadMG]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error, true);
                     Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.HideLoading();
+                    Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.InitConfirm("网络异常", "网络请求发生错误，是否选择重试", "重试", "退出", RetryRequestConfig, Exist);
+                    Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.ShowConfirm();
                     yield break;
                 }
 
                 // ErrorCode is compared as a string, so both a numeric 0 and the string "0" count
-                // as success.
-                if (jsonData["ErrorCode"].ToString() == "0")
+                // as success. A body without it is handled as an error code.
+                if (jsonData.IsObject && jsonData.ContainsKey("ErrorCode") && jsonData["ErrorCode"].ToString() == "0")
                 {
                     // Detail is read as a string and parsed again in ReadMusicBoxConfig, so the
                     // payload is a JSON document nested inside the response.
