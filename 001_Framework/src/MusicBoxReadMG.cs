@@ -2,6 +2,7 @@ using Framework;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
@@ -499,7 +500,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 float volumn;
                 // If Volumn does not parse, volumn is 0, so that track loads silent instead of
                 // failing.
-                float.TryParse(audioConfig.Volumn, out volumn);
+                float.TryParse(audioConfig.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out volumn);
                 // The last argument differs from the BGM and Record calls (false here, true
                 // there). Playback waits until every track has loaded, via the onFinish and
                 // onFailed callbacks.
@@ -796,7 +797,7 @@ public class MusicBoxReadMG : MonoBehaviour
         vecStr = vecStr.Replace(")", "");
         string[] strArray = vecStr.Split(',');
 
-        return new Vector3(float.Parse(strArray[0]), float.Parse(strArray[1]), float.Parse(strArray[2]));
+        return new Vector3(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture), float.Parse(strArray[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -811,8 +812,8 @@ public class MusicBoxReadMG : MonoBehaviour
         string[] strArray = vecStr.Split(',');
 
         // x, y, z, w
-        return new Quaternion(float.Parse(strArray[0]), float.Parse(strArray[1]),
-            float.Parse(strArray[2]), float.Parse(strArray[3]));
+        return new Quaternion(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture),
+            float.Parse(strArray[2], CultureInfo.InvariantCulture), float.Parse(strArray[3], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -831,7 +832,7 @@ public class MusicBoxReadMG : MonoBehaviour
         colorStr = colorStr.Replace("(", "");
         colorStr = colorStr.Replace(")", "");
         string[] strArray = colorStr.Split(',');
-        Color color = new Color(float.Parse(strArray[0]), float.Parse(strArray[1]), float.Parse(strArray[2]), float.Parse(strArray[3]));
+        Color color = new Color(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture), float.Parse(strArray[2], CultureInfo.InvariantCulture), float.Parse(strArray[3], CultureInfo.InvariantCulture));
 
         Renderer cRenderer = go.GetComponent<Renderer>();
         if (null != cRenderer)
