@@ -2,6 +2,7 @@ using Framework;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
@@ -41,7 +42,7 @@ public class MusicBoxReadMG : MonoBehaviour
     /// <summary>
     /// 混合音频配置
     /// </summary>
-    private List<AudioUtil> mixAudioSource;
+    private List<AudioUtil> mixAudioSource = new List<AudioUtil>();
 
     private AudioUtil BGMAU;
 
@@ -141,17 +142,27 @@ public class MusicBoxReadMG : MonoBehaviour
 
                 TraceLog.Instance.Log("[MusicBoxReadMG] RequestMusciBoxConfig 请求返回数据Json" + content, LogLevel.Trace, true);
 
-                JsonData jsonData = JsonMapper.ToObject(content);
+                JsonData jsonData = null;
+                try
+                {
+                    jsonData = JsonMapper.ToObject(content);
+                }
+                catch (System.Exception)
+                {
+                    // A body that is not JSON is handled as an empty one below.
+                }
                 if (jsonData == null)
                 {
                     TraceLog.Instance.Log("[MusicBoxReadMG]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error, true);
                     Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.HideLoading();
+                    Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.InitConfirm("网络异常", "网络请求发生错误，是否选择重试", "重试", "退出", RetryRequestConfig, Exist);
+                    Single<PopUpUtil, ScriptMGCreator<PopUpUtil>>.Ins.ShowConfirm();
                     yield break;
                 }
 
                 // ErrorCode is compared as a string, so both a numeric 0 and the string "0" count
-                // as success.
-                if (jsonData["ErrorCode"].ToString() == "0")
+                // as success. A body without it is handled as an error code.
+                if (jsonData.IsObject && jsonData.ContainsKey("ErrorCode") && jsonData["ErrorCode"].ToString() == "0")
                 {
                     // Detail is read as a string and parsed again in ReadMusicBoxConfig, so the
                     // payload is a JSON document nested inside the response.
@@ -343,10 +354,13 @@ public class MusicBoxReadMG : MonoBehaviour
         for (int i = 0; i < m_MBJsonData.Objects.Count; i++)
         {
             var objectItem = m_MBJsonData.Objects[i];
-            // Unlike the platform and environment lookups, this result is used without a null
-            // check.
+            // An object with no config is skipped, so the rest of the box and its music still load.
             var itemConfig = Single<Controller, NewCreator<Controller>>.Ins.ItemConfigCtl.GetConfigByID(objectItem.ID);
-
+            if (itemConfig == null)
+            {
+                TraceLog.Instance.Log("[MusicBoxReadMG] CombineMusicObjects Object Config ID is Not Exist : " + objectItem.ID, LogLevel.Error, true);
+                continue;
+            }
 
             var handle2 = Addressables.InstantiateAsync(itemConfig.Model);
             handle2.Completed += (ret) =>
@@ -486,7 +500,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 float volumn;
                 // If Volumn does not parse, volumn is 0, so that track loads silent instead of
                 // failing.
-                float.TryParse(audioConfig.Volumn, out volumn);
+                float.TryParse(audioConfig.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out volumn);
                 // The last argument differs from the BGM and Record calls (false here, true
                 // there). Playback waits until every track has loaded, via the onFinish and
                 // onFailed callbacks.
@@ -498,6 +512,8 @@ public class MusicBoxReadMG : MonoBehaviour
             {
                 TraceLog.Instance.Log("[MusicBoxReadMG] SetMixAudio MixAudioConfig ID is Not Exist", LogLevel.Error, true);
                 Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowTipWindow("音乐加载失败，请退出界面重试", 5);
+                // An entry with no config is counted as reported, so it does not hold back the others.
+                LoadMixAudioCount++;
             }
         }
     }
@@ -542,8 +558,8 @@ public class MusicBoxReadMG : MonoBehaviour
         LoadMixAudioCount++;
 
         // The count is compared to the configured entries, not to mixAudioSource. An entry with no
-        // config never reports back, so with one missing entry this condition is never reached.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        // config is counted when SetMixAudio skips it. Nothing starts if the user stopped meanwhile.
+        if (isPlay && LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
@@ -559,7 +575,7 @@ public class MusicBoxReadMG : MonoBehaviour
         LoadMixAudioCount++;
 
         // A failure is counted like a success, so one failed track does not hold back the others.
-        if (LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
+        if (isPlay && LoadMixAudioCount >= m_MBJsonData.Music.MixAudios.Count)
         {
             for (int i = 0; i < mixAudioSource.Count; i++)
             {
@@ -679,12 +695,12 @@ public class MusicBoxReadMG : MonoBehaviour
 
         EditorMG._g_Play?.Invoke();
 
-        // Calling this before the config has loaded dereferences m_MBJsonData. Calling it for a
-        // sort whose audio was never created reaches a null BGMAU.
-        switch (m_MBJsonData.Music.Sort)
+        // Before the config has loaded, or for a sort whose audio was never created, there is
+        // nothing to play yet.
+        switch (m_MBJsonData?.Music.Sort)
         {
             case "BGM":
-                BGMAU.Play();
+                BGMAU?.Play();
                 break;
             case "MixAudios":
                 for (int i = 0; i < mixAudioSource.Count; i++)
@@ -693,7 +709,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 }
                 break;
             case "Record":
-                BGMAU.Play();
+                BGMAU?.Play();
                 break;
             default:
                 break;
@@ -715,10 +731,10 @@ public class MusicBoxReadMG : MonoBehaviour
 
         EditorMG._g_Stop?.Invoke();
 
-        switch (m_MBJsonData.Music.Sort)
+        switch (m_MBJsonData?.Music.Sort)
         {
             case "BGM":
-                BGMAU.Stop();
+                BGMAU?.Stop();
                 break;
             case "MixAudios":
                 for (int i = 0; i < mixAudioSource.Count; i++)
@@ -727,7 +743,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 }
                 break;
             case "Record":
-                BGMAU.Stop();
+                BGMAU?.Stop();
                 break;
             default:
                 break;
@@ -781,7 +797,7 @@ public class MusicBoxReadMG : MonoBehaviour
         vecStr = vecStr.Replace(")", "");
         string[] strArray = vecStr.Split(',');
 
-        return new Vector3(float.Parse(strArray[0]), float.Parse(strArray[1]), float.Parse(strArray[2]));
+        return new Vector3(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture), float.Parse(strArray[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -796,8 +812,8 @@ public class MusicBoxReadMG : MonoBehaviour
         string[] strArray = vecStr.Split(',');
 
         // x, y, z, w
-        return new Quaternion(float.Parse(strArray[0]), float.Parse(strArray[1]),
-            float.Parse(strArray[2]), float.Parse(strArray[3]));
+        return new Quaternion(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture),
+            float.Parse(strArray[2], CultureInfo.InvariantCulture), float.Parse(strArray[3], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -816,7 +832,7 @@ public class MusicBoxReadMG : MonoBehaviour
         colorStr = colorStr.Replace("(", "");
         colorStr = colorStr.Replace(")", "");
         string[] strArray = colorStr.Split(',');
-        Color color = new Color(float.Parse(strArray[0]), float.Parse(strArray[1]), float.Parse(strArray[2]), float.Parse(strArray[3]));
+        Color color = new Color(float.Parse(strArray[0], CultureInfo.InvariantCulture), float.Parse(strArray[1], CultureInfo.InvariantCulture), float.Parse(strArray[2], CultureInfo.InvariantCulture), float.Parse(strArray[3], CultureInfo.InvariantCulture));
 
         Renderer cRenderer = go.GetComponent<Renderer>();
         if (null != cRenderer)
