@@ -66,6 +66,8 @@ public class CameraTests : EngineTest
         // The 10-unit plane spans the view's height at its depth (portrait: its width stands upright).
         float viewHeight = 2 * panel.localPosition.z * Mathf.Tan(30 * Mathf.Deg2Rad);
         Assert.Equal(viewHeight, 10 * (platform == RuntimePlatform.Android ? panel.localScale.x : panel.localScale.z), 1);
+        // The plane keeps the shape of the delivered image, not that of the size before its first frame.
+        Assert.Equal((float)back.width / back.height, panel.localScale.x / panel.localScale.z, 3);
 
         shot.ChangeCam();
         Assert.True(EngineLoop.RunUntil(() => shot.Texture() != null && m_Cam.transform.Find("Plane").gameObject.activeSelf));

@@ -111,6 +111,13 @@ public class CameraInPC : MonoBehaviour
 
 		yield return CreateWebCamera();
 
+		// Until its first frame arrives the camera reports a placeholder size, so the size is read
+		// only after that.
+		while(null != m_WebCam && !m_WebCam.didUpdateThisFrame)
+		{
+			yield return null;
+		}
+
 		if(null == m_WebCam)
 		{
 			yield break;
