@@ -139,6 +139,11 @@ namespace UnityEngine
 
     public class Texture : Object
     {
+        // The engine keeps a texture until it is destroyed (Resources.FindObjectsOfTypeAll lists them).
+        internal static readonly List<Texture> s_Alive = new List<Texture>();
+        protected Texture() { lock (s_Alive) s_Alive.Add(this); }
+        internal override void DestroyNow() { base.DestroyNow(); lock (s_Alive) s_Alive.Remove(this); }
+
         public virtual int width { get; set; }
         public virtual int height { get; set; }
     }

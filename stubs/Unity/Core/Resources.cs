@@ -13,7 +13,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, GameObject> s_Loaded = new Dictionary<string, GameObject>();
 
-        internal static void Reset() { s_Loaded.Clear(); }
+        internal static void Reset() { s_Loaded.Clear(); lock (Texture.s_Alive) Texture.s_Alive.Clear(); }
+
+        /// <summary>The textures of the type not yet destroyed (the stand-in lists no other objects).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Texture { lock (Texture.s_Alive) return Texture.s_Alive.OfType<T>().ToArray(); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
