@@ -76,6 +76,20 @@ public class CameraTests : EngineTest
         Assert.True(shot.m_IsFront);
     }
 
+    [Fact]
+    public void PackagingsScreenshotDestroysItsScreenSizedTexture()
+    {
+        EditorScene s = EditorScene.Create("7");
+        Assert.True(s.WaitLoaded());
+        s.UI.ShowFengzhuang("10");
+        s.UI.OnClick_Fengzhuang();
+        s.UI.Text_input.text = "My box";
+        s.UI.OnClick_ConfirmFengzhuang();
+        Assert.Contains(AndroidHost.Calls, c => c.Event == "UploadImage");
+        EngineLoop.Step();
+        Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<Texture2D>(), t => t.width == Screen.width && t.height == Screen.height);
+    }
+
     [Theory]
     [InlineData(false, 7.817f, 11.547f)]
     [InlineData(true, 6.769f, 10f)]

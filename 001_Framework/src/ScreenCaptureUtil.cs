@@ -36,8 +36,7 @@ public class ScreenCaptureUtil : MonoBehaviour
         Destroy(renderTexture);
         // 把屏幕截图编码为一个PNG 返回值是byte数组。
         byte[] bytes = screenShotTexture.EncodeToPNG();
-        // The screenshot texture is not destroyed here, so each call leaves one more Texture2D
-        // until unused assets are unloaded.
+        Destroy(screenShotTexture);
         return SaveFileByte( bytes );
     }
 
