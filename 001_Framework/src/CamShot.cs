@@ -52,10 +52,12 @@ public class CamShot : MonoBehaviour
 		if(IsEditor())
 		{
 			return (m_Component as CameraInPC).m_WebCam;
-		}else
+		}else if(IsMobile())
 		{
 			return (m_Component as CameraInMobile).m_WebCam;
 		}
+		// Other platforms have no camera component.
+		return null;
 	}
 
 	/// <summary>

@@ -172,6 +172,8 @@ public class CameraInPC : MonoBehaviour
 
 			yield return null;
 
+			// An adjustment started while this one waited may have opened a camera already.
+			ReleaseWebCamera();
 			m_WebCam = new WebCamTexture(_CamName, (int)m_TextureWidth, (int)m_TextureHeight, 60);
 			m_WebCam.Play();
 

@@ -67,9 +67,10 @@ public class ScreenCaptureUtil : MonoBehaviour
 
         try
         {
-            var fs = System.IO.File.Create(path);
-            fs.Write(bytes, 0, bytes.Length);
-            fs.Close();
+            using (var fs = System.IO.File.Create(path))
+            {
+                fs.Write(bytes, 0, bytes.Length);
+            }
             TraceLog.Instance.Log(string.Format("截屏了一张照片: {0}", path), LogLevel.Trace);
         }
         catch (System.Exception e)
