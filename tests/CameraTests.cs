@@ -66,12 +66,28 @@ public class CameraTests : EngineTest
         // The 10-unit plane spans the view's height at its depth (portrait: its width stands upright).
         float viewHeight = 2 * panel.localPosition.z * Mathf.Tan(30 * Mathf.Deg2Rad);
         Assert.Equal(viewHeight, 10 * (platform == RuntimePlatform.Android ? panel.localScale.x : panel.localScale.z), 1);
+        // The plane keeps the shape of the delivered image, not that of the size before its first frame.
+        Assert.Equal((float)back.width / back.height, panel.localScale.x / panel.localScale.z, 3);
 
         shot.ChangeCam();
         Assert.True(EngineLoop.RunUntil(() => shot.Texture() != null && m_Cam.transform.Find("Plane").gameObject.activeSelf));
         Assert.False(back.isPlaying);
         Assert.Equal(1, m_Cam.transform.childCount);
         Assert.True(shot.m_IsFront);
+    }
+
+    [Fact]
+    public void PackagingsScreenshotDestroysItsScreenSizedTexture()
+    {
+        EditorScene s = EditorScene.Create("7");
+        Assert.True(s.WaitLoaded());
+        s.UI.ShowFengzhuang("10");
+        s.UI.OnClick_Fengzhuang();
+        s.UI.Text_input.text = "My box";
+        s.UI.OnClick_ConfirmFengzhuang();
+        Assert.Contains(AndroidHost.Calls, c => c.Event == "UploadImage");
+        EngineLoop.Step();
+        Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<Texture2D>(), t => t.width == Screen.width && t.height == Screen.height);
     }
 
     [Theory]

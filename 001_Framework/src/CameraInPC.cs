@@ -111,6 +111,13 @@ public class CameraInPC : MonoBehaviour
 
 		yield return CreateWebCamera();
 
+		// Until its first frame arrives the camera reports a placeholder size, so the size is read
+		// only after that.
+		while(null != m_WebCam && !m_WebCam.didUpdateThisFrame)
+		{
+			yield return null;
+		}
+
 		if(null == m_WebCam)
 		{
 			yield break;
@@ -165,6 +172,8 @@ public class CameraInPC : MonoBehaviour
 
 			yield return null;
 
+			// An adjustment started while this one waited may have opened a camera already.
+			ReleaseWebCamera();
 			m_WebCam = new WebCamTexture(_CamName, (int)m_TextureWidth, (int)m_TextureHeight, 60);
 			m_WebCam.Play();
 

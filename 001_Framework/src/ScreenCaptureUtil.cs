@@ -36,8 +36,7 @@ public class ScreenCaptureUtil : MonoBehaviour
         Destroy(renderTexture);
         // 把屏幕截图编码为一个PNG 返回值是byte数组。
         byte[] bytes = screenShotTexture.EncodeToPNG();
-        // The screenshot texture is not destroyed here, so each call leaves one more Texture2D
-        // until unused assets are unloaded.
+        Destroy(screenShotTexture);
         return SaveFileByte( bytes );
     }
 
@@ -68,9 +67,10 @@ public class ScreenCaptureUtil : MonoBehaviour
 
         try
         {
-            var fs = System.IO.File.Create(path);
-            fs.Write(bytes, 0, bytes.Length);
-            fs.Close();
+            using (var fs = System.IO.File.Create(path))
+            {
+                fs.Write(bytes, 0, bytes.Length);
+            }
             TraceLog.Instance.Log(string.Format("截屏了一张照片: {0}", path), LogLevel.Trace);
         }
         catch (System.Exception e)
