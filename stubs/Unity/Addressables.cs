@@ -1,7 +1,8 @@
 // Stand-in for Addressables (UnityEngine.AddressableAssets) and its ResourceManagement types: a load
 // or instantiate completes on a later frame with a blank placeholder model named after the key (a
 // MeshRenderer and a MeshCollider); an empty key fails (Status Failed, with an error logged, as
-// Addressables logs a failed operation). ReleaseInstance destroys an instance it made.
+// Addressables logs a failed operation). ReleaseInstance destroys an instance it made; Release gives back
+// a load's handle (HeldLoads counts the loads not given back).
 using System.Collections.Generic;
 using System;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -46,6 +47,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status { get { return m_Op.Status; } }
         public TObject Result { get { return m_Op.Result; } }
         public string DebugName { get { return m_Op.DebugName; } }
+        public bool IsValid() { return m_Op != null; }
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add { m_Op.AddCompleted(value); }
@@ -85,10 +87,19 @@ namespace UnityEngine.AddressableAssets
             return model;
         }
 
+        static readonly HashSet<object> s_Loads = new HashSet<object>();
+
+        /// <summary>How many LoadAssetAsync handles are held, not yet given back by Release.</summary>
+        public static int HeldLoads { get { return s_Loads.Count; } }
+
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            return Later(key, "LoadAssetAsync", () => (TObject)(object)Model(key));
+            AsyncOperationHandle<TObject> handle = Later(key, "LoadAssetAsync", () => (TObject)(object)Model(key));
+            s_Loads.Add(handle);
+            return handle;
         }
+
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { s_Loads.Remove(handle); }
 
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
         {
