@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Lean.Touch;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
 
@@ -105,6 +106,20 @@ public class ModelShowTests : EngineTest
         Assert.False(GameDataManager.NeedCheck);
         EngineLoop.Run(2);
         Assert.Equal("CenterScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void LeavingTheModelSceneReleasesItsLoadedModel()
+    {
+        PlayerPrefs.SetInt("GuideFinish", 1);
+        int held = Addressables.HeldLoads;
+        ModelShowMG mg = Open<ModelShowMG>("Bear");
+        Model();
+        Assert.Equal(held + 1, Addressables.HeldLoads);
+        mg.Back();
+        EngineLoop.Run(2);
+        Assert.Equal("CenterScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(held, Addressables.HeldLoads);
     }
 
     [Fact]

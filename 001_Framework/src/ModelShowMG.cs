@@ -19,6 +19,7 @@ public class ModelShowMG : MonoBehaviour
     private Text tipInfoText;
     private GameObject modelPrefab;
     public GameObject modelParent;
+    private AsyncOperationHandle<GameObject> loadHandle;
 
     /// <summary>
     /// Set by SceneMG.LoadModelShowScene before this scene loads. It is both the Addressables key
@@ -60,7 +61,8 @@ public class ModelShowMG : MonoBehaviour
         TraceLog.Instance.Log(log, LogLevel.Trace, true);
         loadingPrefab.SetActive(true);
         // The result arrives later in OnLoadDone; the loading panel stays up until then.
-        Addressables.LoadAssetAsync<GameObject>(name).Completed += OnLoadDone;
+        loadHandle = Addressables.LoadAssetAsync<GameObject>(name);
+        loadHandle.Completed += OnLoadDone;
     }
 
     void OnLoadDone(AsyncOperationHandle<GameObject> obj)
@@ -138,6 +140,12 @@ public class ModelShowMG : MonoBehaviour
     void CloseTipInfo()
     {
         tipInfoPrefab.SetActive(false);
+    }
+
+    void OnDestroy()
+    {
+        // The loaded model stays in memory until its handle is released; leaving the scene frees it.
+        Addressables.Release(loadHandle);
     }
 
 }
