@@ -16,6 +16,7 @@ public class LoadModelTestMG : MonoBehaviour
     private Text tipInfoText;
     private GameObject modelPrefab;
     public GameObject modelParent;
+    private AsyncOperationHandle<GameObject> modelHandle;
     public static string ShowModelName;
 
     /// <summary>
@@ -83,7 +84,10 @@ public class LoadModelTestMG : MonoBehaviour
                 // DestroyImmediate is used so the old model is already gone when the new one is
                 // parented on the same frame.
                 DestroyImmediate(modelParent.transform.GetChild(0).gameObject);
+                // The replaced model's asset is released with it.
+                Addressables.Release(modelHandle);
             }
+            modelHandle = obj;
 
             modelPrefab.transform.SetParent(modelParent.transform, false);
 
@@ -123,6 +127,15 @@ public class LoadModelTestMG : MonoBehaviour
     private void CloseTipInfo()
     {
         tipInfoPrefab.SetActive(false);
+    }
+
+    void OnDestroy()
+    {
+        // The shown model's asset is released when the scene goes.
+        if (modelHandle.IsValid())
+        {
+            Addressables.Release(modelHandle);
+        }
     }
 
     /// <summary>
