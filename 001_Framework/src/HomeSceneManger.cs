@@ -74,8 +74,12 @@ public class HomeSceneManger : MonoBehaviour
         if (InitCount == 2)
         {
             TraceLog.Instance.Log("FinishInitItemConfig Finsh");
-            CancelInvoke("CheckPermissionAndSupport");
-            CheckPermissionAndSupport();
+            // Configs that come after the ten second fallback find the check already done.
+            if (IsInvoking("CheckPermissionAndSupport"))
+            {
+                CancelInvoke("CheckPermissionAndSupport");
+                CheckPermissionAndSupport();
+            }
         }
     }
     private void CheckPermissionAndSupport()

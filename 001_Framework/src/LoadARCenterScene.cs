@@ -58,8 +58,12 @@ public class LoadARCenterScene : MonoBehaviour
         InitCount++;
         if (InitCount == 2)
         {
-            CancelInvoke("CheckPermissionAndSupport");
-            CheckPermissionAndSupport();
+            // Configs that come after the ten second fallback find the check already done.
+            if (IsInvoking("CheckPermissionAndSupport"))
+            {
+                CancelInvoke("CheckPermissionAndSupport");
+                CheckPermissionAndSupport();
+            }
         }
     }
     private void CheckPermissionAndSupport()
