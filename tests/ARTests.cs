@@ -93,6 +93,24 @@ public class ARTests : EngineTest
         Assert.Equal(new Vector3(1, 0, 2), parent.position);
     }
 
+    /// <summary>The real AR scene opening box 7 with its detail changed (one text replaced).</summary>
+    static ARShowMusicBoxSceneManager OpenReal(string from, string to)
+    {
+        Server.Boxes["ar-7"] = Server.Boxes["7"].Replace(from, to);
+        ARShowMusicBoxSceneManager m = OpenReal();
+        GameDataManager.BoxID = "ar-7";
+        return m;
+    }
+
+    [Fact]
+    public void TheARBoxShowsTheOtherPartsWhenOneHasNoItemConfig()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal("\"ID\":\"3001\"", "\"ID\":\"9999\"");
+        Transform objects = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects"));
+        Assert.NotNull(objects.Find("2001"));
+        Assert.NotNull(objects.Find("4001"));
+    }
+
     [Fact]
     public void TheVirtualBoxPlaysAtOnceAndItsSelectedBaseDragsWhileTheCameraWaits()
     {

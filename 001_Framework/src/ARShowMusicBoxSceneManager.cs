@@ -293,8 +293,13 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
             var item = m_MBJsonData.Objects[i];
             var config = Controller.Ins.ItemConfigCtl.GetConfigByID(item.ID);
 
-            // config is not null-checked here, unlike the platform; an unknown part ID throws
-            // inside this loop.
+            // A part with no item config is skipped and counted as a failed load, so the other
+            // parts still load and the box is still shown.
+            if (config == null)
+            {
+                musicPartCount++;
+                continue;
+            }
             var go = Addressables.InstantiateAsync(config.Model);
             go.Completed += ret =>
             {
