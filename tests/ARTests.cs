@@ -102,6 +102,12 @@ public class ARTests : EngineTest
         return m;
     }
 
+    static void TouchPlane()
+    {
+        ARRaycastManager.SimulatedHits.Add(new ARRaycastHit(new Pose(new Vector3(1, 0, 2), Quaternion.identity), TrackableType.PlaneWithinPolygon));
+        Touch(new Vector2(500, 900));
+    }
+
     [Fact]
     public void TheARBoxShowsTheOtherPartsWhenOneHasNoItemConfig()
     {
@@ -109,6 +115,17 @@ public class ARTests : EngineTest
         Transform objects = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects"));
         Assert.NotNull(objects.Find("2001"));
         Assert.NotNull(objects.Find("4001"));
+    }
+
+    [Fact]
+    public void TheARBoxPlaysItsMixTracksWhenOneHasNoAudioConfig()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal("\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[]",
+            "\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"999\",\"Volumn\":\"0.5\"}]");
+        Transform box = Wait(() => m.aRParentPrefab.transform.Find("Box"));
+        TouchPlane();
+        AudioSource s = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
+        Assert.True(EngineLoop.RunUntil(() => s.isPlaying));
     }
 
     [Fact]

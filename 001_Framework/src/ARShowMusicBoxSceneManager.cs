@@ -442,8 +442,6 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                 ARMusicBoxItemFactory.Ins.SetParent(go.transform, "Audio");
                 // A volume that fails to parse becomes 0, so that track loads silent.
                 float.TryParse(item.Volumn, out var volumnValue);
-                // Only configs that exist get a source, yet completion compares against the full
-                // MixAudios count; one missing config means the mixed tracks never start playing.
                 au.LoadAudioByName(audioconfig.FileName, volumnValue, false);
                 au.SetLoop(true);
                 mixAudioSource.Add(au);
@@ -451,6 +449,9 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
             else
             {
                 TraceLog.Instance.Log("[ARShowMusicBoxScene] SetMixAudio MixAudioConfig ID is Not Exist", LogLevel.Error);
+                // Only configs that exist get a source, yet completion compares against the full
+                // MixAudios count, so a missing config is counted as a failed load.
+                LoadMixAudioCount++;
             }
         }
     }
