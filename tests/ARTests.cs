@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Lean.Common;
 using Lean.Touch;
@@ -126,6 +127,23 @@ public class ARTests : EngineTest
         TouchPlane();
         AudioSource s = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
         Assert.True(EngineLoop.RunUntil(() => s.isPlaying));
+    }
+
+    [Fact]
+    public void TheARBoxReadsItsDotDecimalTransformsUnderACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            ARShowMusicBoxSceneManager m = OpenReal();
+            Transform part = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects/4001"));
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), part.localScale);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

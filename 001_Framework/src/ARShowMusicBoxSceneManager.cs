@@ -1,6 +1,7 @@
 using System.Collections;
 using Framework;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -441,7 +442,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                 au.onFailed += AuidoOnLoadFailed;
                 ARMusicBoxItemFactory.Ins.SetParent(go.transform, "Audio");
                 // A volume that fails to parse becomes 0, so that track loads silent.
-                float.TryParse(item.Volumn, out var volumnValue);
+                float.TryParse(item.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out var volumnValue);
                 au.LoadAudioByName(audioconfig.FileName, volumnValue, false);
                 au.SetLoop(true);
                 mixAudioSource.Add(au);
@@ -513,8 +514,8 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
     #region 工具方法
     /// <summary>
-    /// Expects "(x, y, z)"; parentheses are stripped and values split on commas. float.Parse uses
-    /// the current culture, so a comma-decimal locale breaks this format.
+    /// Expects "(x, y, z)"; parentheses are stripped and values split on commas. The values use a
+    /// dot as decimal separator whatever the device locale.
     /// </summary>
     public Vector3 Vector3Parse(string vecStr)
     {
@@ -523,7 +524,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
         string[] s = vecStr.Split(',');
 
-        return new Vector3(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2])); ;
+        return new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture)); ;
     }
 
     /// <summary>
@@ -536,7 +537,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
         string[] s = vecStr.Split(',');
 
-        return new Quaternion(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2]), float.Parse(s[3]));
+        return new Quaternion(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture), float.Parse(s[3], CultureInfo.InvariantCulture));
     }
 
     public void SetColor(GameObject go, string colorStr)
@@ -550,7 +551,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         colorStr = colorStr.Replace("(", "");
         colorStr = colorStr.Replace(")", "");
         string[] s = colorStr.Split(',');
-        Color color = new Color(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2]), float.Parse(s[3]));
+        Color color = new Color(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture), float.Parse(s[3], CultureInfo.InvariantCulture));
         Renderer rd = go.GetComponent<Renderer>();
         if (null != rd)
         {
