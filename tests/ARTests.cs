@@ -147,6 +147,19 @@ public class ARTests : EngineTest
     }
 
     [Fact]
+    public void ATapOnAPlaneBeforeTheConfigArrivesPlacesTheBoxAndStartsItOnceLoaded()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal();
+        // The first frame runs Start, which sends the config request, then Update with the touch.
+        TouchPlane();
+        Assert.True(m.aRParentPrefab.activeSelf);
+        Assert.False(m.sessionOrignPrefab.GetComponent<ARPlaneManager>().enabled);
+        Transform box = Wait(() => m.aRParentPrefab.transform.Find("Box"));
+        AssertPlaying(box.Find("Music/BGM"));
+        Assert.True(box.Find("Model/Platform/1001/Objects/2001").GetComponent<EffectItem>().isPlay);
+    }
+
+    [Fact]
     public void TheVirtualBoxPlaysAtOnceAndItsSelectedBaseDragsWhileTheCameraWaits()
     {
         ARVituralMusicBoxManager m = OpenVirtual();

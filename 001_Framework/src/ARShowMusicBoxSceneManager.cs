@@ -364,12 +364,18 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         // to the AR parent rather than converted.
         ARMusicBoxItemFactory.Ins.Box.SetParent(this.aRParentPrefab.transform, false);
         ARMusicBoxItemFactory.Ins.Platform.gameObject.AddComponent<ARVituralMusicBoxTraslate>();
+        // Placed before it had loaded, the box starts now as PlaneModel starts a shown one.
+        if (!canPlane)
+        {
+            SetMusic();
+            EditorMG._g_Play?.Invoke();
+        }
     }
 
     #region 设置背景音
     /// <summary>
-    /// Audio starts only when the box is placed, not when the config loads. An unknown Sort value
-    /// plays nothing.
+    /// Audio starts only once the box is placed and shown, not when the config loads. An unknown
+    /// Sort value plays nothing.
     /// </summary>
     void SetMusic()
     {
@@ -571,7 +577,12 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         aRParentPrefab.transform.position = postion;
         aRParentPrefab.transform.rotation = roration;
         aRParentPrefab.SetActive(true);
-        SetMusic();
+        // A box placed before it has loaded (or before its config has arrived) starts its music in
+        // MusicPartLoadFinish.
+        if (ARMusicBoxItemFactory.Ins.Box.gameObject.activeSelf)
+        {
+            SetMusic();
+        }
         EditorMG._g_Play?.Invoke();
     }
 
