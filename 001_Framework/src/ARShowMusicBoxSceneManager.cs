@@ -325,7 +325,6 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                     }
                     // A failed load also increments musicPartCount, so the finish check runs in
                     // both branches; otherwise one failed part would leave the box hidden forever.
-                    // With no parts, completion never fires and the box stays hidden.
                     if (musicPartCount >= m_MBJsonData.Objects.Count)
                     {
                         MusicPartLoadFinish();
@@ -340,6 +339,12 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                     TraceLog.Instance.Log("[ARShowMusicBoxScene] CombineMusicObjects Object : " + config.Name + "Error", LogLevel.Error);
                 }
             };
+        }
+        // With no parts to load (none, or none with a config) no completion fires, so the box is
+        // shown here.
+        if (musicPartCount >= m_MBJsonData.Objects.Count)
+        {
+            MusicPartLoadFinish();
         }
     }
 
