@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Lean.Common;
 using Lean.Touch;
@@ -91,6 +92,71 @@ public class ARTests : EngineTest
         m.sessionOrignPrefab.GetComponent<ARRaycastManager>().enabled = true;
         Touch(new Vector2(100, 100));
         Assert.Equal(new Vector3(1, 0, 2), parent.position);
+    }
+
+    /// <summary>The real AR scene opening box 7 with its detail changed (one text replaced).</summary>
+    static ARShowMusicBoxSceneManager OpenReal(string from, string to)
+    {
+        Server.Boxes["ar-7"] = Server.Boxes["7"].Replace(from, to);
+        ARShowMusicBoxSceneManager m = OpenReal();
+        GameDataManager.BoxID = "ar-7";
+        return m;
+    }
+
+    static void TouchPlane()
+    {
+        ARRaycastManager.SimulatedHits.Add(new ARRaycastHit(new Pose(new Vector3(1, 0, 2), Quaternion.identity), TrackableType.PlaneWithinPolygon));
+        Touch(new Vector2(500, 900));
+    }
+
+    [Fact]
+    public void TheARBoxShowsTheOtherPartsWhenOneHasNoItemConfig()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal("\"ID\":\"3001\"", "\"ID\":\"9999\"");
+        Transform objects = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects"));
+        Assert.NotNull(objects.Find("2001"));
+        Assert.NotNull(objects.Find("4001"));
+    }
+
+    [Fact]
+    public void TheARBoxPlaysItsMixTracksWhenOneHasNoAudioConfig()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal("\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[]",
+            "\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"999\",\"Volumn\":\"0.5\"}]");
+        Transform box = Wait(() => m.aRParentPrefab.transform.Find("Box"));
+        TouchPlane();
+        AudioSource s = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
+        Assert.True(EngineLoop.RunUntil(() => s.isPlaying));
+    }
+
+    [Fact]
+    public void TheARBoxReadsItsDotDecimalTransformsUnderACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            ARShowMusicBoxSceneManager m = OpenReal();
+            Transform part = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects/4001"));
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), part.localScale);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void ATapOnAPlaneBeforeTheConfigArrivesPlacesTheBoxAndStartsItOnceLoaded()
+    {
+        ARShowMusicBoxSceneManager m = OpenReal();
+        // The first frame runs Start, which sends the config request, then Update with the touch.
+        TouchPlane();
+        Assert.True(m.aRParentPrefab.activeSelf);
+        Assert.False(m.sessionOrignPrefab.GetComponent<ARPlaneManager>().enabled);
+        Transform box = Wait(() => m.aRParentPrefab.transform.Find("Box"));
+        AssertPlaying(box.Find("Music/BGM"));
+        Assert.True(box.Find("Model/Platform/1001/Objects/2001").GetComponent<EffectItem>().isPlay);
     }
 
     [Fact]

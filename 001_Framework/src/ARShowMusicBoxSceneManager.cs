@@ -1,6 +1,7 @@
 using System.Collections;
 using Framework;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -293,8 +294,13 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
             var item = m_MBJsonData.Objects[i];
             var config = Controller.Ins.ItemConfigCtl.GetConfigByID(item.ID);
 
-            // config is not null-checked here, unlike the platform; an unknown part ID throws
-            // inside this loop.
+            // A part with no item config is skipped and counted as a failed load, so the other
+            // parts still load and the box is still shown.
+            if (config == null)
+            {
+                musicPartCount++;
+                continue;
+            }
             var go = Addressables.InstantiateAsync(config.Model);
             go.Completed += ret =>
             {
@@ -319,7 +325,6 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                     }
                     // A failed load also increments musicPartCount, so the finish check runs in
                     // both branches; otherwise one failed part would leave the box hidden forever.
-                    // With no parts, completion never fires and the box stays hidden.
                     if (musicPartCount >= m_MBJsonData.Objects.Count)
                     {
                         MusicPartLoadFinish();
@@ -334,6 +339,12 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                     TraceLog.Instance.Log("[ARShowMusicBoxScene] CombineMusicObjects Object : " + config.Name + "Error", LogLevel.Error);
                 }
             };
+        }
+        // With no parts to load (none, or none with a config) no completion fires, so the box is
+        // shown here.
+        if (musicPartCount >= m_MBJsonData.Objects.Count)
+        {
+            MusicPartLoadFinish();
         }
     }
 
@@ -358,12 +369,18 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         // to the AR parent rather than converted.
         ARMusicBoxItemFactory.Ins.Box.SetParent(this.aRParentPrefab.transform, false);
         ARMusicBoxItemFactory.Ins.Platform.gameObject.AddComponent<ARVituralMusicBoxTraslate>();
+        // Placed before it had loaded, the box starts now as PlaneModel starts a shown one.
+        if (!canPlane)
+        {
+            SetMusic();
+            EditorMG._g_Play?.Invoke();
+        }
     }
 
     #region 设置背景音
     /// <summary>
-    /// Audio starts only when the box is placed, not when the config loads. An unknown Sort value
-    /// plays nothing.
+    /// Audio starts only once the box is placed and shown, not when the config loads. An unknown
+    /// Sort value plays nothing.
     /// </summary>
     void SetMusic()
     {
@@ -436,9 +453,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                 au.onFailed += AuidoOnLoadFailed;
                 ARMusicBoxItemFactory.Ins.SetParent(go.transform, "Audio");
                 // A volume that fails to parse becomes 0, so that track loads silent.
-                float.TryParse(item.Volumn, out var volumnValue);
-                // Only configs that exist get a source, yet completion compares against the full
-                // MixAudios count; one missing config means the mixed tracks never start playing.
+                float.TryParse(item.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out var volumnValue);
                 au.LoadAudioByName(audioconfig.FileName, volumnValue, false);
                 au.SetLoop(true);
                 mixAudioSource.Add(au);
@@ -446,6 +461,9 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
             else
             {
                 TraceLog.Instance.Log("[ARShowMusicBoxScene] SetMixAudio MixAudioConfig ID is Not Exist", LogLevel.Error);
+                // Only configs that exist get a source, yet completion compares against the full
+                // MixAudios count, so a missing config is counted as a failed load.
+                LoadMixAudioCount++;
             }
         }
     }
@@ -507,8 +525,8 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
     #region 工具方法
     /// <summary>
-    /// Expects "(x, y, z)"; parentheses are stripped and values split on commas. float.Parse uses
-    /// the current culture, so a comma-decimal locale breaks this format.
+    /// Expects "(x, y, z)"; parentheses are stripped and values split on commas. The values use a
+    /// dot as decimal separator whatever the device locale.
     /// </summary>
     public Vector3 Vector3Parse(string vecStr)
     {
@@ -517,7 +535,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
         string[] s = vecStr.Split(',');
 
-        return new Vector3(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2])); ;
+        return new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture)); ;
     }
 
     /// <summary>
@@ -530,7 +548,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
         string[] s = vecStr.Split(',');
 
-        return new Quaternion(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2]), float.Parse(s[3]));
+        return new Quaternion(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture), float.Parse(s[3], CultureInfo.InvariantCulture));
     }
 
     public void SetColor(GameObject go, string colorStr)
@@ -544,7 +562,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         colorStr = colorStr.Replace("(", "");
         colorStr = colorStr.Replace(")", "");
         string[] s = colorStr.Split(',');
-        Color color = new Color(float.Parse(s[0]), float.Parse(s[1]), float.Parse(s[2]), float.Parse(s[3]));
+        Color color = new Color(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture), float.Parse(s[3], CultureInfo.InvariantCulture));
         Renderer rd = go.GetComponent<Renderer>();
         if (null != rd)
         {
@@ -564,7 +582,12 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         aRParentPrefab.transform.position = postion;
         aRParentPrefab.transform.rotation = roration;
         aRParentPrefab.SetActive(true);
-        SetMusic();
+        // A box placed before it has loaded (or before its config has arrived) starts its music in
+        // MusicPartLoadFinish.
+        if (ARMusicBoxItemFactory.Ins.Box.gameObject.activeSelf)
+        {
+            SetMusic();
+        }
         EditorMG._g_Play?.Invoke();
     }
 
