@@ -129,15 +129,17 @@ public class ARTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => s.isPlaying));
     }
 
-    [Fact]
-    public void TheARBoxReadsItsDotDecimalTransformsUnderACommaLocale()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void BothARBoxesReadTheirDotDecimalTransformsUnderACommaLocale(bool real)
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
-            ARShowMusicBoxSceneManager m = OpenReal();
-            Transform part = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects/4001"));
+            GameObject parent = real ? OpenReal().aRParentPrefab : OpenVirtual().gameObject;
+            Transform part = Wait(() => (real ? parent.transform.Find("Box") : GameObject.Find("Box")?.transform)?.Find("Model/Platform/1001/Objects/4001"));
             Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), part.localScale);
         }
         finally

@@ -4,6 +4,7 @@ using UnityEngine;
 using LitJson;
 using UnityEngine.Networking;
 using System;
+using System.Globalization;
 using UnityEngine.SceneManagement;
 
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -412,7 +413,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
                 Framework.Single<ItemFactory, Framework.NewCreator<ItemFactory>>.Ins.SetParent(mixAudioGo.transform, "Audio");
                 // If Volumn fails to parse, temp stays 0, so the layer plays silently instead of
                 // throwing.
-                float.TryParse(mixAudioItem.Volumn, out float temp);
+                float.TryParse(mixAudioItem.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out float temp);
                 tempUtil.LoadAudioByName(audioConfig.FileName, temp, false);
                 tempUtil.SetLoop(true);
 
@@ -594,15 +595,15 @@ public class ARVituralMusicBoxManager: MonoBehaviour
 
     /// <summary>
     /// Expects text like "(1, 2, 3)": the parentheses are stripped and the text is split on commas.
-    /// It throws on fewer than three parts or a bad number, and float.Parse follows the current
-    /// culture.
+    /// It throws on fewer than three parts or a bad number; the values use a dot as decimal
+    /// separator whatever the device locale.
     /// </summary>
     public Vector3 Vector3Parse(string vecStr)
     {
         vecStr = vecStr.Replace("(", "");
         vecStr = vecStr.Replace(")", "");
         string[] vecNumbers = vecStr.Split(',');
-        return new Vector3(float.Parse(vecNumbers[0]), float.Parse(vecNumbers[1]), float.Parse(vecNumbers[2]));
+        return new Vector3(float.Parse(vecNumbers[0], CultureInfo.InvariantCulture), float.Parse(vecNumbers[1], CultureInfo.InvariantCulture), float.Parse(vecNumbers[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -614,7 +615,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         vecStr = vecStr.Replace("(", "");
         vecStr = vecStr.Replace(")", "");
         string[] vecNumbers = vecStr.Split(',');
-        return new Quaternion(float.Parse(vecNumbers[0]), float.Parse(vecNumbers[1]), float.Parse(vecNumbers[2]), float.Parse(vecNumbers[3]));
+        return new Quaternion(float.Parse(vecNumbers[0], CultureInfo.InvariantCulture), float.Parse(vecNumbers[1], CultureInfo.InvariantCulture), float.Parse(vecNumbers[2], CultureInfo.InvariantCulture), float.Parse(vecNumbers[3], CultureInfo.InvariantCulture));
     }
     public void SetColor(GameObject go, string colorStr)
     {
@@ -626,7 +627,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         colorStr = colorStr.Replace("(", "");
         colorStr = colorStr.Replace(")", "");
         string[] vecNumbers = colorStr.Split(',');
-        Color color = new Color(float.Parse(vecNumbers[0]), float.Parse(vecNumbers[1]), float.Parse(vecNumbers[2]), float.Parse(vecNumbers[3]));
+        Color color = new Color(float.Parse(vecNumbers[0], CultureInfo.InvariantCulture), float.Parse(vecNumbers[1], CultureInfo.InvariantCulture), float.Parse(vecNumbers[2], CultureInfo.InvariantCulture), float.Parse(vecNumbers[3], CultureInfo.InvariantCulture));
         Renderer render = go.GetComponent<Renderer>();
         if (null != render)
         {
