@@ -330,9 +330,8 @@ public class JSONObject {
     }
 
     public void AddField(string val) {
-        // This goes through the string-parsing constructor, so "12" or "true" are stored as a
-        // number or bool, not as text.
-        Add(new JSONObject(val));
+        // Stored as text, so "12" or "true" stay strings rather than being parsed.
+        Add(StringJson(val));
     }
 
     public void AddField(JSONObject val) {
@@ -366,7 +365,7 @@ public class JSONObject {
     }
 
     public void AddField(string name, string val) {
-        AddField(name, new JSONObject(val));
+        AddField(name, StringJson(val));
     }
 
 
@@ -425,9 +424,9 @@ public class JSONObject {
             return null;
         }
         else {
-            // Wraps the same JsonData rather than cloning it, so changes through the copy show in
-            // the original.
-            return new JSONObject(this.jsonData);
+            // Objects and arrays are rebuilt from their JSON text, so changes through the copy do
+            // not show in the original; a scalar cannot be changed through this class and is shared.
+            return new JSONObject(this.jsonData.IsObject || this.jsonData.IsArray ? JsonMapper.ToObject(this.jsonData.ToJson()) : this.jsonData);
         }
     }
     #region JSON TYPE
