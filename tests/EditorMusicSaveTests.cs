@@ -140,6 +140,8 @@ public class EditorMusicSaveTests : EngineTest
         // Box 7 with its flower made a tinted star (a creative item, the one sort with a colour).
         EditorScene s = Open("7", Server.Boxes["7"].Replace("\"ID\":\"4001\"", "\"ID\":\"5001\""));
         BagData.MyBag.Dict["3001"].Num = 0;
+        // A tree moved off the hundredths is saved where it stands.
+        GameObject.Find("3001").transform.position = new Vector3(0.3f, 0.2f, 0.123f);
         s.UI.Btn_Save();
         Assert.True(Shown(s.UI.FengzhuangPanel.transform));
         Assert.Equal("10", s.UI.Text_price.text);
@@ -148,11 +150,11 @@ public class EditorMusicSaveTests : EngineTest
 
         // What BoxDetail now returns to the viewer.
         MBJsonData box = JsonMapper.ToObject<MBJsonData>(Server.Boxes["e2-7"]);
-        Assert.Equal("6001 1001 (0.00, 0.00, 0.00)", box.Env + " " + box.Platform.ID + " " + box.Platform.Position);
+        Assert.Equal("6001 1001 (0, 0, 0)", box.Env + " " + box.Platform.ID + " " + box.Platform.Position);
         Assert.Equal(new[] { "2001", "3001", "5001" }, box.Objects.Select(o => o.ID).OrderBy(i => i));
         ObjectItem tree = box.Objects.Single(o => o.ID == "3001"), star = box.Objects.Single(o => o.ID == "5001");
-        Assert.Equal("(0.30, 0.20, 0.10) (0.00000, 0.70711, 0.00000, 0.70711)", tree.Position + " " + tree.Rotation);
-        Assert.Equal("(0.50, 0.50, 0.50) (1,0.5,0.5,1) ", star.Scale + " " + star.Color + " " + tree.Color);
+        Assert.Equal("(0.3, 0.2, 0.123) (0, 0.70710677, 0, 0.70710677)", tree.Position + " " + tree.Rotation);
+        Assert.Equal("(0.5, 0.5, 0.5) (1,0.5,0.5,1) ", star.Scale + " " + star.Color + " " + tree.Color);
         Assert.Equal("BGM 801 901:0", box.Music.Sort + " " + box.Music.BGM + " " + box.Music.MixAudios[0].ID + ":" + box.Music.MixAudios[0].Volumn);
 
         // Two trees owned, one in the saved box.

@@ -1115,10 +1115,10 @@ public class EditorMG : MonoBehaviour
             Transform _PlatTran = _Plat.GetChild(0);
             // Vector3 and Quaternion ToString produce "(x, y, z)" style text. Vector3Parse and
             // QuaternionPars read back that format by stripping parentheses and splitting on
-            // commas.
-            _all.Platform.Position = _PlatTran.position.ToString();
-            _all.Platform.Rotation = _PlatTran.rotation.ToString();
-            _all.Platform.Scale = _PlatTran.localScale.ToString();
+            // commas. "R" keeps every digit, where the default rounds to a few decimals.
+            _all.Platform.Position = _PlatTran.position.ToString("R");
+            _all.Platform.Rotation = _PlatTran.rotation.ToString("R");
+            _all.Platform.Scale = _PlatTran.localScale.ToString("R");
         }
         GameObject Objects = GameObject.Find("Objects");
         if (Objects == null)
@@ -1132,9 +1132,9 @@ public class EditorMG : MonoBehaviour
             // Object IDs are recovered from GameObject names, so restored instances must keep
             // their config ID as their name.
             _ObjectItem.ID = _Child.name;
-            _ObjectItem.Position = _Child.position.ToString();
-            _ObjectItem.Rotation = _Child.rotation.ToString();
-            _ObjectItem.Scale = _Child.localScale.ToString();
+            _ObjectItem.Position = _Child.position.ToString("R");
+            _ObjectItem.Rotation = _Child.rotation.ToString("R");
+            _ObjectItem.Scale = _Child.localScale.ToString("R");
             _ObjectItem.Color = GetColor(_Child.gameObject);
             _all.Objects.Add(_ObjectItem);
         }
