@@ -43,10 +43,13 @@ public class EditorMusicSaveTests : EngineTest
         Transform plat = GameObject.Find("Box/Model/Platform").transform;
         s.Editor.OnSelect(GameObject.Find("2001").transform);
         s.UI.Btn_xiankuang();
+        // The doll's effect has particles and no Animator.
+        ParticleSystem sparks = new GameObject("Sparks", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        sparks.transform.SetParent(GameObject.Find("2001").transform, false);
 
         s.UI.Btn_Play();
         Assert.False(s.Editor.isXiankuang || s.Editor.Top_Camera.activeSelf || s.UI.Left.activeSelf || s.UI.Right.activeSelf || s.UI.Part.activeSelf);
-        Assert.True(s.Editor.CurrSelect == null && s.UI.BtnPause.activeSelf && GameObject.Find("2001").GetComponent<EffectItem>().isPlay);
+        Assert.True(s.Editor.CurrSelect == null && s.UI.BtnPause.activeSelf && GameObject.Find("2001").GetComponent<EffectItem>().isPlay && sparks.isPlaying);
         Assert.True(Plays("BGM", "bgm_801") && Source("BGM").loop);
         Quaternion r = plat.rotation;
         EngineLoop.Run(3);
@@ -54,7 +57,7 @@ public class EditorMusicSaveTests : EngineTest
 
         s.UI.Btn_Play();
         Assert.True(s.Editor.Top_Camera.activeSelf && s.UI.Left.activeSelf && s.UI.BtnPlay.activeSelf);
-        Assert.False(Source("BGM").isPlaying || GameObject.Find("2001").GetComponent<EffectItem>().isPlay);
+        Assert.False(Source("BGM").isPlaying || GameObject.Find("2001").GetComponent<EffectItem>().isPlay || sparks.isPlaying);
         r = plat.rotation;
         EngineLoop.Run(3);
         Assert.Equal(r, plat.rotation);

@@ -100,13 +100,16 @@ public class EffectItem : BaseEffect
     {
         isInit = true;
         isPlay = false;
-        // Without an Animator the particles are never stopped here, because only the delayed stop
-        // method stops them.
+        // Without an Animator the particles are stopped at once; with one, by the delayed stop.
         if (Base_Ani != null)
         {
             Base_Ani.Play("base", 0, 0);
             // The 0.2 second delay lets the "base" state show before the Animator is disabled.
             Invoke("stop",0.2f);
+        }
+        else
+        {
+            stop();
         }
     }
     private void stop()

@@ -316,10 +316,11 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) { }
     }
 
-    /// <summary>No particles play.</summary>
+    /// <summary>No particles are drawn; the system keeps whether it plays.</summary>
     public class ParticleSystem : Component
     {
-        public void Play(bool withChildren) { }
-        public void Stop(bool withChildren) { }
+        public bool isPlaying { get; private set; }
+        public void Play(bool withChildren) { isPlaying = true; }
+        public void Stop(bool withChildren) { isPlaying = false; }
     }
 }
