@@ -208,6 +208,10 @@ public class EditorTests : EngineTest
         s.ChangeColor._Input.text = "#00ff00";
         s.ChangeColor._Input.onEndEdit.Invoke(s.ChangeColor._Input.text);
         Assert.Equal(Color.green, star.GetComponent<Renderer>().material.color);
+        s.ChangeColor._Input.text = "nothex";
+        s.ChangeColor._Input.onEndEdit.Invoke(s.ChangeColor._Input.text);
+        Assert.Equal("00FF00", s.ChangeColor._Input.text);
+        Assert.Equal(Color.green, star.GetComponent<Renderer>().material.color);
 
         // One finger on the part moves it at its height, one elsewhere turns it, two pinch it on the chosen axis.
         Vector3 to = new Vector3(0.6f, 1.5f, 0.2f);

@@ -72,9 +72,12 @@ public class MBChangeColor : MonoBehaviour
         string tempColor = _Input.text;
         tempColor = tempColor.Replace("#", "");
         tempColor = tempColor.ToUpper();
-        // If parsing fails, color may not hold the typed value; the text is then rewritten from
-        // color, so input that cannot be parsed is replaced.
-        ColorUtility.TryParseHtmlString("#" + tempColor, out color);
+        // If parsing fails, color keeps its value; the text is then rewritten from color, so
+        // input that cannot be parsed is replaced.
+        if (ColorUtility.TryParseHtmlString("#" + tempColor, out Color typed))
+        {
+            color = typed;
+        }
         _Input.text = ColorUtility.ToHtmlStringRGB(color);
         _ShowImage.color = color;
         Color.RGBToHSV(color, out _h, out _s, out _v);
