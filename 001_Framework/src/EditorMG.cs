@@ -810,9 +810,7 @@ public class EditorMG : MonoBehaviour
                 if (jd == null)
                 {
                     TraceLog.Instance.Log("[MusicBoxReadMG]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error);
-                    // Retry here calls PlayBackScene, the normal endpoint, not
-                    // PlayBackScene4SydaRo.
-                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                     Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowConfirm();
                     return;
                 }
@@ -823,14 +821,14 @@ public class EditorMG : MonoBehaviour
                 }
                 else
                 {
-                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                     PopUpUtil.Ins.ShowConfirm();
                 }
             }
             else
             {
                 TraceLog.Instance.Log("请求场景还原数据错误 http state=" + res.Code + " err=" + res.ErrStr, LogLevel.Error);
-                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                 PopUpUtil.Ins.ShowConfirm();
             }
         }, Token);
@@ -858,7 +856,7 @@ public class EditorMG : MonoBehaviour
             // part depends on the base. The user is offered a retry or exit.
             if (_Plat_Config == null)
             {
-                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒数据错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒数据错误，是否重试", "重试", "退出", isSelfUse ? (OnConfirmHandler)PlayBackScene4SydaRo : PlayBackScene, Back);
                 Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowConfirm();
                 return;
             }
