@@ -60,12 +60,11 @@ public class MBUIBuyPartList : MonoBehaviour
             var _item = Resources.Load("Prefabs/buyListUIItem") as GameObject;
             for (int i = 0; i < bus.buyList.Count; i++)
             {
-                GameObject _gameobj = Instantiate(_item);
                 ItemConfig itemConfig = Controller.Ins.ItemConfigCtl.GetConfigByID(bus.buyList[i].itemId.ToString());
-                // Items with no local config are skipped, yet the object made for them is left
-                // without a parent.
+                // Items with no local config are skipped, and no row is made for them.
                 if (itemConfig != null)
                 {
+                    GameObject _gameobj = Instantiate(_item);
                     _gameobj.name = itemConfig.ID;
                     _gameobj.transform.SetParent(_View.content.transform, false);
                     MBBuyListUiItem ui = _gameobj.AddComponent<MBBuyListUiItem>();
