@@ -225,11 +225,11 @@ public class EditorMusicSaveTests : EngineTest
         s.Buy.Show("4", "Tree", "3001");
         s.Buy.On_Reduce();
         Assert.True(s.Buy.gameObject.activeSelf);
-        Assert.Equal("Tree 4元 1元 4元", string.Join(" ", s.Buy.text_name.text, s.Buy.text_org_price.text, s.Buy.text_num.text, s.Buy.text_price.text));
+        Assert.Equal("Tree 4元 1 4元", string.Join(" ", s.Buy.text_name.text, s.Buy.text_org_price.text, s.Buy.text_num.text, s.Buy.text_price.text));
         for (int i = 0; i < 100; i++) s.Buy.On_Add();
-        Assert.Equal("99元 396元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
+        Assert.Equal("99 396元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
         for (int i = 0; i < 96; i++) s.Buy.On_Reduce();
-        Assert.Equal("3元 12元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
+        Assert.Equal("3 12元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
 
         s.Buy.On_Buy();
         Assert.False(s.Buy.gameObject.activeSelf);

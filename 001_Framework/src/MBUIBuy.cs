@@ -65,8 +65,7 @@ public class MBUIBuy : MonoBehaviour
     {
         // For example, 3 at 25 gives 75. Prices are whole numbers.
         _price = _num * o_price;
-        // The quantity label also gets the "元" currency suffix.
-        text_num.text = _num.ToString()+"元";
+        text_num.text = _num.ToString();
         text_price.text = _price.ToString()+"元";
     }
     public void On_Buy()
