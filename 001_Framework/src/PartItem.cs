@@ -49,6 +49,10 @@ public class PartItem : MonoBehaviour
     private void OnDestroy()
     {
         EditorMG._g_ChangePart -= ChangeThisState;
+        if (m_WireMat != null)
+        {
+            Destroy(m_WireMat);
+        }
     }
 
     public void OnClick()
