@@ -43,10 +43,13 @@ public class EditorMusicSaveTests : EngineTest
         Transform plat = GameObject.Find("Box/Model/Platform").transform;
         s.Editor.OnSelect(GameObject.Find("2001").transform);
         s.UI.Btn_xiankuang();
+        // The doll's effect has particles and no Animator.
+        ParticleSystem sparks = new GameObject("Sparks", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        sparks.transform.SetParent(GameObject.Find("2001").transform, false);
 
         s.UI.Btn_Play();
         Assert.False(s.Editor.isXiankuang || s.Editor.Top_Camera.activeSelf || s.UI.Left.activeSelf || s.UI.Right.activeSelf || s.UI.Part.activeSelf);
-        Assert.True(s.Editor.CurrSelect == null && s.UI.BtnPause.activeSelf && GameObject.Find("2001").GetComponent<EffectItem>().isPlay);
+        Assert.True(s.Editor.CurrSelect == null && s.UI.BtnPause.activeSelf && GameObject.Find("2001").GetComponent<EffectItem>().isPlay && sparks.isPlaying);
         Assert.True(Plays("BGM", "bgm_801") && Source("BGM").loop);
         Quaternion r = plat.rotation;
         EngineLoop.Run(3);
@@ -54,7 +57,7 @@ public class EditorMusicSaveTests : EngineTest
 
         s.UI.Btn_Play();
         Assert.True(s.Editor.Top_Camera.activeSelf && s.UI.Left.activeSelf && s.UI.BtnPlay.activeSelf);
-        Assert.False(Source("BGM").isPlaying || GameObject.Find("2001").GetComponent<EffectItem>().isPlay);
+        Assert.False(Source("BGM").isPlaying || GameObject.Find("2001").GetComponent<EffectItem>().isPlay || sparks.isPlaying);
         r = plat.rotation;
         EngineLoop.Run(3);
         Assert.Equal(r, plat.rotation);
@@ -140,6 +143,8 @@ public class EditorMusicSaveTests : EngineTest
         // Box 7 with its flower made a tinted star (a creative item, the one sort with a colour).
         EditorScene s = Open("7", Server.Boxes["7"].Replace("\"ID\":\"4001\"", "\"ID\":\"5001\""));
         BagData.MyBag.Dict["3001"].Num = 0;
+        // A tree moved off the hundredths is saved where it stands.
+        GameObject.Find("3001").transform.position = new Vector3(0.3f, 0.2f, 0.123f);
         s.UI.Btn_Save();
         Assert.True(Shown(s.UI.FengzhuangPanel.transform));
         Assert.Equal("10", s.UI.Text_price.text);
@@ -148,11 +153,11 @@ public class EditorMusicSaveTests : EngineTest
 
         // What BoxDetail now returns to the viewer.
         MBJsonData box = JsonMapper.ToObject<MBJsonData>(Server.Boxes["e2-7"]);
-        Assert.Equal("6001 1001 (0.00, 0.00, 0.00)", box.Env + " " + box.Platform.ID + " " + box.Platform.Position);
+        Assert.Equal("6001 1001 (0, 0, 0)", box.Env + " " + box.Platform.ID + " " + box.Platform.Position);
         Assert.Equal(new[] { "2001", "3001", "5001" }, box.Objects.Select(o => o.ID).OrderBy(i => i));
         ObjectItem tree = box.Objects.Single(o => o.ID == "3001"), star = box.Objects.Single(o => o.ID == "5001");
-        Assert.Equal("(0.30, 0.20, 0.10) (0.00000, 0.70711, 0.00000, 0.70711)", tree.Position + " " + tree.Rotation);
-        Assert.Equal("(0.50, 0.50, 0.50) (1,0.5,0.5,1) ", star.Scale + " " + star.Color + " " + tree.Color);
+        Assert.Equal("(0.3, 0.2, 0.123) (0, 0.70710677, 0, 0.70710677)", tree.Position + " " + tree.Rotation);
+        Assert.Equal("(0.5, 0.5, 0.5) (1,0.5,0.5,1) ", star.Scale + " " + star.Color + " " + tree.Color);
         Assert.Equal("BGM 801 901:0", box.Music.Sort + " " + box.Music.BGM + " " + box.Music.MixAudios[0].ID + ":" + box.Music.MixAudios[0].Volumn);
 
         // Two trees owned, one in the saved box.
@@ -220,11 +225,11 @@ public class EditorMusicSaveTests : EngineTest
         s.Buy.Show("4", "Tree", "3001");
         s.Buy.On_Reduce();
         Assert.True(s.Buy.gameObject.activeSelf);
-        Assert.Equal("Tree 4元 1元 4元", string.Join(" ", s.Buy.text_name.text, s.Buy.text_org_price.text, s.Buy.text_num.text, s.Buy.text_price.text));
+        Assert.Equal("Tree 4元 1 4元", string.Join(" ", s.Buy.text_name.text, s.Buy.text_org_price.text, s.Buy.text_num.text, s.Buy.text_price.text));
         for (int i = 0; i < 100; i++) s.Buy.On_Add();
-        Assert.Equal("99元 396元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
+        Assert.Equal("99 396元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
         for (int i = 0; i < 96; i++) s.Buy.On_Reduce();
-        Assert.Equal("3元 12元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
+        Assert.Equal("3 12元", s.Buy.text_num.text + " " + s.Buy.text_price.text);
 
         s.Buy.On_Buy();
         Assert.False(s.Buy.gameObject.activeSelf);

@@ -810,9 +810,7 @@ public class EditorMG : MonoBehaviour
                 if (jd == null)
                 {
                     TraceLog.Instance.Log("[MusicBoxReadMG]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error);
-                    // Retry here calls PlayBackScene, the normal endpoint, not
-                    // PlayBackScene4SydaRo.
-                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                     Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowConfirm();
                     return;
                 }
@@ -823,14 +821,14 @@ public class EditorMG : MonoBehaviour
                 }
                 else
                 {
-                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                    Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                     PopUpUtil.Ins.ShowConfirm();
                 }
             }
             else
             {
                 TraceLog.Instance.Log("请求场景还原数据错误 http state=" + res.Code + " err=" + res.ErrStr, LogLevel.Error);
-                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒加载错误，是否重试", "重试", "退出", PlayBackScene4SydaRo, Back);
                 PopUpUtil.Ins.ShowConfirm();
             }
         }, Token);
@@ -858,7 +856,7 @@ public class EditorMG : MonoBehaviour
             // part depends on the base. The user is offered a retry or exit.
             if (_Plat_Config == null)
             {
-                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒数据错误，是否重试", "重试", "退出", PlayBackScene, Back);
+                Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.InitConfirm("音乐盒加载", "音乐盒数据错误，是否重试", "重试", "退出", isSelfUse ? (OnConfirmHandler)PlayBackScene4SydaRo : PlayBackScene, Back);
                 Single<PopUpUtil, ScriptCreator<PopUpUtil>>.Ins.ShowConfirm();
                 return;
             }
@@ -1115,10 +1113,10 @@ public class EditorMG : MonoBehaviour
             Transform _PlatTran = _Plat.GetChild(0);
             // Vector3 and Quaternion ToString produce "(x, y, z)" style text. Vector3Parse and
             // QuaternionPars read back that format by stripping parentheses and splitting on
-            // commas.
-            _all.Platform.Position = _PlatTran.position.ToString();
-            _all.Platform.Rotation = _PlatTran.rotation.ToString();
-            _all.Platform.Scale = _PlatTran.localScale.ToString();
+            // commas. "R" keeps every digit, where the default rounds to a few decimals.
+            _all.Platform.Position = _PlatTran.position.ToString("R");
+            _all.Platform.Rotation = _PlatTran.rotation.ToString("R");
+            _all.Platform.Scale = _PlatTran.localScale.ToString("R");
         }
         GameObject Objects = GameObject.Find("Objects");
         if (Objects == null)
@@ -1132,9 +1130,9 @@ public class EditorMG : MonoBehaviour
             // Object IDs are recovered from GameObject names, so restored instances must keep
             // their config ID as their name.
             _ObjectItem.ID = _Child.name;
-            _ObjectItem.Position = _Child.position.ToString();
-            _ObjectItem.Rotation = _Child.rotation.ToString();
-            _ObjectItem.Scale = _Child.localScale.ToString();
+            _ObjectItem.Position = _Child.position.ToString("R");
+            _ObjectItem.Rotation = _Child.rotation.ToString("R");
+            _ObjectItem.Scale = _Child.localScale.ToString("R");
             _ObjectItem.Color = GetColor(_Child.gameObject);
             _all.Objects.Add(_ObjectItem);
         }
