@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -139,6 +140,15 @@ public class EditorMusicSaveTests : EngineTest
 
     [Fact]
     public void SaveAnswered100WritesTheBoxShowsThePackagingPriceAndRefreshesTheBag()
+    {
+        // On a device whose locale writes decimal commas, the box still reads and saves with dots.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { SaveAnswered100(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    void SaveAnswered100()
     {
         // Box 7 with its flower made a tinted star (a creative item, the one sort with a colour).
         EditorScene s = Open("7", Server.Boxes["7"].Replace("\"ID\":\"4001\"", "\"ID\":\"5001\""));

@@ -4,6 +4,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using Lean.Touch;
 using Framework;
@@ -986,7 +987,7 @@ public class EditorMG : MonoBehaviour
             vecStr = vecStr.Replace("(", "");
             vecStr = vecStr.Replace(")", "");
             string[] strArr = vecStr.Split(',');
-            return new Color(float.Parse(strArr[0]), float.Parse(strArr[1]), float.Parse(strArr[2]));
+            return new Color(float.Parse(strArr[0], CultureInfo.InvariantCulture), float.Parse(strArr[1], CultureInfo.InvariantCulture), float.Parse(strArr[2], CultureInfo.InvariantCulture));
         }
         catch (System.Exception)
         {
@@ -1003,7 +1004,7 @@ public class EditorMG : MonoBehaviour
             vecStr = vecStr.Replace("(", "");
             vecStr = vecStr.Replace(")", "");
             string[] strArr = vecStr.Split(',');
-            return new Vector3(float.Parse(strArr[0]), float.Parse(strArr[1]), float.Parse(strArr[2]));
+            return new Vector3(float.Parse(strArr[0], CultureInfo.InvariantCulture), float.Parse(strArr[1], CultureInfo.InvariantCulture), float.Parse(strArr[2], CultureInfo.InvariantCulture));
         }
         catch (System.Exception)
         {
@@ -1020,7 +1021,7 @@ public class EditorMG : MonoBehaviour
             vecStr = vecStr.Replace("(", "");
             vecStr = vecStr.Replace(")", "");
             string[] strArr = vecStr.Split(',');
-            return new Quaternion(float.Parse(strArr[0]), float.Parse(strArr[1]), float.Parse(strArr[2]), float.Parse(strArr[3]));
+            return new Quaternion(float.Parse(strArr[0], CultureInfo.InvariantCulture), float.Parse(strArr[1], CultureInfo.InvariantCulture), float.Parse(strArr[2], CultureInfo.InvariantCulture), float.Parse(strArr[3], CultureInfo.InvariantCulture));
         }
         catch (System.Exception)
         {
@@ -1146,7 +1147,7 @@ public class EditorMG : MonoBehaviour
             Color _Color = _ItemColor.GetColor();
             // Color is written with four components, but Vector4ParseColor reads only r, g and b.
             // On restore, alpha comes from the Color constructor default.
-            return "(" + _Color.r + "," + _Color.g + "," + _Color.b + "," + _Color.a + ")";
+            return "(" + _Color.r.ToString(CultureInfo.InvariantCulture) + "," + _Color.g.ToString(CultureInfo.InvariantCulture) + "," + _Color.b.ToString(CultureInfo.InvariantCulture) + "," + _Color.a.ToString(CultureInfo.InvariantCulture) + ")";
         }
         return "";
 
