@@ -150,19 +150,29 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
             TraceLog.Instance.Log("[ARShowMusicBoxScene] RequestMusciBoxConfig 请求返回数据Json" + json);
 
-            JsonData data = JsonMapper.ToObject(json);
+            JsonData data = null;
+            try
+            {
+                data = JsonMapper.ToObject(json);
+            }
+            catch (System.Exception)
+            {
+                // A body that is not JSON is handled as an empty one below.
+            }
 
-            // Unlike the other failures, this path offers no retry dialog and only hides the
-            // loading indicator.
+            // Like the other failures, this path offers a retry dialog.
             if (data == null)
             {
                 TraceLog.Instance.Log("[ARShowMusicBoxScene]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error);
                 PopUpUtil.Ins.HideLoading();
+                PopUpUtil.Ins.InitConfirm("网络异常", "网络请求发生错误，是否选择重试", "重试", "退出", RetryRequestConfig, Exist);
+                PopUpUtil.Ins.ShowConfirm();
                 yield break;
             }
 
-            // Detail is itself a JSON string, parsed a second time in ReadMusicBoxConfig.
-            if (data["ErrorCode"].ToString() == "0")
+            // Detail is itself a JSON string, parsed a second time in ReadMusicBoxConfig. A body
+            // without ErrorCode is handled as an error code.
+            if (data.IsObject && data.ContainsKey("ErrorCode") && data["ErrorCode"].ToString() == "0")
             {
                 var detail = data["Detail"].ToString();
                 ReadMusicBoxConfig(detail);
