@@ -52,15 +52,17 @@ namespace Framework
         }
 
         /// <summary>
-        /// Delivers queued messages in posting order, then empties the queue.
+        /// Delivers queued messages in posting order, then removes them from the queue. A message
+        /// posted by a handler meanwhile waits for the next Handle() call.
         /// </summary>
         public void Handle()
         {
-            foreach (var _MsgData in m_MsgList)
+            int _Count = m_MsgList.Count;
+            for (int i = 0; i < _Count; i++)
             {
-                Handle(_MsgData._Type, _MsgData._Data, false);
+                Handle(m_MsgList[i]._Type, m_MsgList[i]._Data, false);
             }
-            m_MsgList.Clear();
+            m_MsgList.RemoveRange(0, _Count);
         }
 
         /// <summary>
