@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -54,6 +57,31 @@ public class MessageBusTests : EngineTest
     }
 
     [Fact]
+    public void AMessagePostedWhileThePumpRunsArrivesAtTheNextPumpAndRemovingTwiceDoesNothing()
+    {
+        Single<MG, ScriptMGCreator<MG>>.Create();
+        var log = new List<string>();
+        var bus = new MiniBus<string>();
+        UpdateMG.Ins.Add(bus.Handle);
+        OnEvent saved = d => log.Add("saved" + d);
+        bus.Add("save", d => { log.Add("save" + d); bus.Post("saved", d); });
+        bus.Add("load", d => log.Add("load" + d));
+        bus.Add("saved", saved);
+
+        bus.Post("save", 1);
+        bus.Post("load", 2);
+        EngineLoop.Step();
+        Assert.Equal(new[] { "save1", "load2" }, log);
+        EngineLoop.Step();
+        Assert.Equal(new[] { "save1", "load2", "saved1" }, log);
+
+        bus.Remove("saved", saved);
+        bus.Remove("saved", saved);
+        bus.Call("saved", 3);
+        Assert.Equal(3, log.Count);
+    }
+
+    [Fact]
     public void FrameworkPiecesKeepTheirSingleInstancesAndOrder()
     {
         NetHttp http = Single<NetHttp, ScriptMGCreator<NetHttp>>.Ins;
@@ -104,5 +132,32 @@ public class MessageBusTests : EngineTest
         data.Value = 3;
         data.Value = 3;
         Assert.Equal((2, 3), (heard, (int)data));
+    }
+
+    [Fact]
+    public async Task DoubleListHandsOverEveryItemPushedFromAnotherThreadOnceInOrder()
+    {
+        const int count = 6000000;
+        var queue = new DoubleList<int>();
+        var drained = new List<int>();
+        var consuming = new ManualResetEventSlim();
+        Exception failed = null;
+        var producer = new Thread(() =>
+        {
+            consuming.Wait();
+            try { for (int i = 0; i < count; i++) queue.Push(i); }
+            catch (Exception e) { failed = e; }
+        });
+        producer.Start();
+        Task consumer = Task.Run(() =>
+        {
+            consuming.Set();
+            while (producer.IsAlive || queue.AnyData()) queue.ForEach(drained.Add);
+        });
+
+        Assert.True(producer.Join(TimeSpan.FromSeconds(20)));
+        Assert.Null(failed);
+        await consumer.WaitAsync(TimeSpan.FromSeconds(20));
+        Assert.Equal(Enumerable.Range(0, count), drained);
     }
 }

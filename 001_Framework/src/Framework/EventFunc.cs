@@ -31,7 +31,7 @@ namespace Framework
             {
                 m_Callbacks.Remove(_Type);
             }
-            else
+            else if (m_Callbacks.ContainsKey(_Type))
             {
                 m_Callbacks[_Type] -= _Func;
                 // When the last handler is removed the chain is null, so the key is dropped.
