@@ -77,6 +77,20 @@ public class NetworkTests : EngineTest
     }
 
     [Fact]
+    public void NetHttpGoesOnToTheNextRequestAfterAFailureCallbackThrows()
+    {
+        NetHttp net = Single<NetHttp, ScriptMGCreator<NetHttp>>.Ins;
+        var log = new List<string>();
+        OnHttpCallBack fail = o => { log.Add("fail"); throw new System.InvalidOperationException("failure callback"); };
+        net.Visit("http://api.example/box/NoSuchList", "Post", null, fail, new WWWForm());
+        net.Visit("http://cdn.example/MusicBoxConfig/Prod/missing.json", "Get", null, fail);
+        net.Visit("http://cdn.example/sv/bgm_801.wav", "Get", o => log.Add("wav"));
+
+        Assert.True(EngineLoop.RunUntil(() => log.Count == 3));
+        Assert.Equal(new[] { "fail", "fail", "wav" }, log);
+    }
+
+    [Fact]
     public void HttpHelperSendsTheTokenAsBearerAndFillsResultOn200()
     {
         int from = Server.Requests.Count;

@@ -78,14 +78,14 @@ namespace Framework
                         {
                             // Failure callbacks get null, not the request, so they cannot read the
                             // response or error text.
-                            m_Current._Fail(null);
+                            CallFail();
                         }
                         break;
                     case UnityWebRequest.Result.ProtocolError:
                         Debug.LogError("Visit " + m_Current._URL + " HTTP Error: " + _WWW.error);
                         if (m_Current._Fail != null)
                         {
-                            m_Current._Fail(null);
+                            CallFail();
                         }
                         break;
 
@@ -132,14 +132,14 @@ namespace Framework
                         Debug.LogError("Visit " + m_Current._URL + " Error: " + _WWW.error);
                         if (m_Current._Fail != null)
                         {
-                            m_Current._Fail(null);
+                            CallFail();
                         }
                         break;
                     case UnityWebRequest.Result.ProtocolError:
                         Debug.LogError("Visit " + m_Current._URL + " HTTP Error: " + _WWW.error);
                         if (m_Current._Fail != null)
                         {
-                            m_Current._Fail(null);
+                            CallFail();
                         }
                         break;
                     case UnityWebRequest.Result.Success:
@@ -165,6 +165,20 @@ namespace Framework
 
                 m_State = HttpState.None;           // 重置请求状态至闲置
                 yield return null;
+            }
+        }
+
+        void CallFail()
+        {
+            // Exceptions from the failure callback are logged and swallowed like those from the
+            // success callback, so the coroutine still reaches the reset and the queue keeps moving.
+            try
+            {
+                m_Current._Fail(null);
+            }
+            catch (System.Exception _Exception)
+            {
+                Debug.LogError("Exception When Http Fail " + _Exception.Message);
             }
         }
 
