@@ -2,6 +2,7 @@
 // viewer's buttons and recycled list, and the JSON demo (CreateJson).
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -102,6 +103,14 @@ public class LogTests : EngineTest
         EngineLoop.Run(1);
         Assert.Equal(Enumerable.Range(1, 21), rows.Select(r => r.DataIndex).OrderBy(i => i));
         Assert.All(rows, r => Assert.Contains("] line " + r.DataIndex + "<", r.TextLog.text));
+    }
+
+    [Fact]
+    public async Task LogQueueHandsOverEveryItemPushedFromAnotherThreadOnceInOrder()
+    {
+        // ScreenLog.Log pushes from the caller's thread; Update drains on the main thread.
+        var queue = new XyLog.DoubleList<int>();
+        await MessageBusTests.PushFromAThreadWhileDraining(queue.Push, queue.AnyData, drained => queue.ForEach(drained.Add));
     }
 
     [Fact]

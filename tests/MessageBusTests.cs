@@ -137,22 +137,31 @@ public class MessageBusTests : EngineTest
     [Fact]
     public async Task DoubleListHandsOverEveryItemPushedFromAnotherThreadOnceInOrder()
     {
-        const int count = 6000000;
         var queue = new DoubleList<int>();
+        await PushFromAThreadWhileDraining(queue.Push, queue.AnyData, drained => queue.ForEach(drained.Add));
+    }
+
+    /// <summary>
+    /// A producer thread pushes many items while another thread drains in a loop; every item must
+    /// arrive exactly once, in order, and nothing may throw. Also used for XyLog's DoubleList.
+    /// </summary>
+    internal static async Task PushFromAThreadWhileDraining(Action<int> push, Func<bool> anyData, Action<List<int>> drainInto)
+    {
+        const int count = 6000000;
         var drained = new List<int>();
         var consuming = new ManualResetEventSlim();
         Exception failed = null;
         var producer = new Thread(() =>
         {
             consuming.Wait();
-            try { for (int i = 0; i < count; i++) queue.Push(i); }
+            try { for (int i = 0; i < count; i++) push(i); }
             catch (Exception e) { failed = e; }
         });
         producer.Start();
         Task consumer = Task.Run(() =>
         {
             consuming.Set();
-            while (producer.IsAlive || queue.AnyData()) queue.ForEach(drained.Add);
+            while (producer.IsAlive || anyData()) drainInto(drained);
         });
 
         Assert.True(producer.Join(TimeSpan.FromSeconds(20)));
