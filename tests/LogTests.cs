@@ -114,6 +114,18 @@ public class LogTests : EngineTest
     }
 
     [Fact]
+    public void XyLogNetHttpGoesOnToTheNextRequestAfterACallbackThrows()
+    {
+        XyLog.NetHttp net = XyLog.ScriptMG<XyLog.NetHttp>.Ins;
+        var log = new System.Collections.Generic.List<string>();
+        net.Visit("http://cdn.example/sv/bgm_801.wav", o => { log.Add("first"); throw new System.InvalidOperationException("callback"); });
+        net.Visit("http://cdn.example/sv/bgm_801.wav", o => log.Add("second"));
+
+        Assert.True(EngineLoop.RunUntil(() => log.Count == 2));
+        Assert.Equal(new[] { "first", "second" }, log);
+    }
+
+    [Fact]
     public void JsonDemoWritesBothFilesUnderDataPathAndReadsThemBack()
     {
         // The example's folder is part of the project's Assets folder (Application.dataPath).

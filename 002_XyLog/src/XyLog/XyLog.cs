@@ -127,12 +127,15 @@ namespace XyLog
                     Debug.LogError("Visit " + m_Current._URL + " HTTP Error: " + m_WWW.error);
                     break;
                 case UnityWebRequest.Result.Success:
-                    if (null != m_Current._Func) m_Current._Func(m_WWW);    // 调用返回函数
+                    // An exception from the callback is logged, so the state below is still reset.
+                    try { if (null != m_Current._Func) m_Current._Func(m_WWW); }    // 调用返回函数
+                    catch (Exception _Exception) { Debug.LogError("Exception When Http Success " + _Exception.Message); }
                     break;
             }
             // The next queued request therefore starts no earlier than the following frame.
             yield return null;                          // 结束协程 清空数据
 
+            m_WWW.Dispose();
             m_WWW = null;
             m_Current = null;
             // The finished request is always at index 0, because Visit only appends and only this
@@ -145,6 +148,7 @@ namespace XyLog
         private void OnDestroy()
         {
             // Pending requests are dropped without their callbacks being invoked.
+            if (null != m_WWW) m_WWW.Dispose();
             m_WWW = null;
             m_Current = null;
             m_Visits.Clear();
