@@ -54,12 +54,14 @@ namespace Framework
         }
         public void Close()
         {
-            // Closes every created object, including ones still handed out.
+            // Closes every created object, including ones still handed out, and forgets the free
+            // ones, so Query never hands out a closed object.
             foreach (var _Obj in m_Pool)
             {
                 _Obj.Close();
             }
             m_Pool.Clear();
+            m_ValidPool.Clear();
         }
     }
 }
