@@ -16,11 +16,12 @@ namespace Framework
 
         public void Del(OnUpdate _Func)
         {
-            // Removing a callback that was never added does nothing.
+            // Removing a callback that was never added does nothing. The entry is set to null and
+            // Update drops it, so a removal during Update shifts no index.
             int index = this.m_Lists.IndexOf(_Func);
             if (index >= 0)
             {
-                m_Lists.RemoveAt(index);
+                m_Lists[index] = null;
             }
         }
 
