@@ -282,7 +282,7 @@ public class LogScrollViewEx : ScrollRect
         }
         else
         {
-            ChildRect.localPosition = new Vector3(m_fCellEdge / 2 + m_fCellEdge * (_ItemIndex - 1), -m_Cell.ItemSize.y / 2, 0);
+            ChildRect.localPosition = new Vector3(m_fItemEdge / 2 + m_fCellEdge * (_ItemIndex - 1), -m_Cell.ItemSize.y / 2, 0);
         }
 
         m_Lists.Add(Item);
