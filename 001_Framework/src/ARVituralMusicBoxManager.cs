@@ -125,17 +125,27 @@ public class ARVituralMusicBoxManager: MonoBehaviour
                 }
                 TraceLog.Instance.Log("[ARVituralManager] RequestMusciBoxConfig 请求返回数据Json" + modelJson, LogLevel.Trace);
 
-                JsonData jd = JsonMapper.ToObject(modelJson);
+                JsonData jd = null;
+                try
+                {
+                    jd = JsonMapper.ToObject(modelJson);
+                }
+                catch (Exception)
+                {
+                    // A body that is not JSON is handled as an empty one below.
+                }
                 if (jd == null)
                 {
                     TraceLog.Instance.Log("[ARVituralManager]  RequestMusciBoxConfig 请求返回数据 Json 为空", LogLevel.Error);
                     Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.HideLoading();
+                    Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.InitConfirm("网络异常", "网络请求发生错误，是否选择重试", "重试", "退出", RetryRequestConfig, Exist);
+                    Framework.Single<PopUpUtil, Framework.ScriptMGCreator<PopUpUtil>>.Ins.ShowConfirm();
                     yield break;
                 }
 
-                // Only ErrorCode "0" counts as success. Any other code gets the same retry/exit
-                // prompt as a transport failure.
-                if (jd["ErrorCode"].ToString() == "0")
+                // Only ErrorCode "0" counts as success. Any other code, or none, gets the same
+                // retry/exit prompt as a transport failure.
+                if (jd.IsObject && jd.ContainsKey("ErrorCode") && jd["ErrorCode"].ToString() == "0")
                 {
                     String tempDetail = jd["Detail"].ToString();
                     ReadMusicBoxConfig(tempDetail);
