@@ -79,8 +79,7 @@ public class ARTests : EngineTest
         Touch(new Vector2(500, 900));
         Assert.False(m.aRParentPrefab.activeSelf);
 
-        ARRaycastManager.SimulatedHits.Add(new ARRaycastHit(new Pose(new Vector3(1, 0, 2), Quaternion.identity), TrackableType.PlaneWithinPolygon));
-        Touch(new Vector2(500, 900));
+        TouchPlane();
         Assert.True(m.aRParentPrefab.activeSelf);
         Assert.Equal(new Vector3(1, 0, 2), parent.position);
         ARPlaneManager planes = m.sessionOrignPrefab.GetComponent<ARPlaneManager>();
@@ -94,14 +93,17 @@ public class ARTests : EngineTest
         Assert.Equal(new Vector3(1, 0, 2), parent.position);
     }
 
-    /// <summary>The real AR scene opening box 7 with its detail changed (one text replaced).</summary>
-    static ARShowMusicBoxSceneManager OpenReal(string from, string to)
+    /// <summary>An AR scene, before its Start, made to open box 7 with its detail changed (one text replaced).</summary>
+    static T Changed<T>(T m, string from, string to)
     {
         Server.Boxes["ar-7"] = Server.Boxes["7"].Replace(from, to);
-        ARShowMusicBoxSceneManager m = OpenReal();
         GameDataManager.BoxID = "ar-7";
         return m;
     }
+
+    // Box 7's music made two mix tracks, the second with no audio config.
+    const string BGM801 = "\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[]";
+    const string MixWithUnknown = "\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"999\",\"Volumn\":\"0.5\"}]";
 
     static void TouchPlane()
     {
@@ -112,7 +114,7 @@ public class ARTests : EngineTest
     [Fact]
     public void TheARBoxShowsTheOtherPartsWhenOneHasNoItemConfig()
     {
-        ARShowMusicBoxSceneManager m = OpenReal("\"ID\":\"3001\"", "\"ID\":\"9999\"");
+        ARShowMusicBoxSceneManager m = Changed(OpenReal(), "\"ID\":\"3001\"", "\"ID\":\"9999\"");
         Transform objects = Wait(() => m.aRParentPrefab.transform.Find("Box/Model/Platform/1001/Objects"));
         Assert.NotNull(objects.Find("2001"));
         Assert.NotNull(objects.Find("4001"));
@@ -121,8 +123,7 @@ public class ARTests : EngineTest
     [Fact]
     public void TheARBoxPlaysItsMixTracksWhenOneHasNoAudioConfig()
     {
-        ARShowMusicBoxSceneManager m = OpenReal("\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[]",
-            "\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"999\",\"Volumn\":\"0.5\"}]");
+        ARShowMusicBoxSceneManager m = Changed(OpenReal(), BGM801, MixWithUnknown);
         Transform box = Wait(() => m.aRParentPrefab.transform.Find("Box"));
         TouchPlane();
         AudioSource s = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
@@ -226,39 +227,21 @@ public class ARTests : EngineTest
         EditorScene.Lift();
     }
 
-    /// <summary>The virtual box opens box 906 (a 1001 base) with these objects and music.</summary>
-    static Transform OpenVirtualBox(string objects, string music)
-    {
-        Server.Boxes["906"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
-            + "\"Objects\":[" + objects + "],\"Music\":{\"BGM\":\"\",\"Record\":\"\"," + music + "}}";
-        OpenVirtual();
-        GameDataManager.BoxID = "906";
-        return Wait(() => GameObject.Find("Box")?.transform);
-    }
-
     [Fact]
     public void AVirtualBoxDecorationWithNoItemConfigLeavesTheOthersAndTheDrag()
     {
-        try
-        {
-            Transform box = OpenVirtualBox("{\"ID\":\"9999\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"},"
-                + "{\"ID\":\"2001\",\"Position\":\"(0,0.2,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"}", "\"Sort\":\"\",\"MixAudios\":[]");
-            Wait(() => box.Find("Model/Platform/1001/Objects/2001"));
-            Assert.NotNull(box.Find("Model/Platform").GetComponent<LeanSelectableByFinger>());
-        }
-        finally { Server.Boxes.Remove("906"); }
+        Changed(OpenVirtual(), "\"ID\":\"2001\"", "\"ID\":\"9999\"");
+        Transform box = Wait(() => GameObject.Find("Box")?.transform);
+        Wait(() => box.Find("Model/Platform/1001/Objects/4001"));
+        Assert.NotNull(box.Find("Model/Platform").GetComponent<LeanSelectableByFinger>());
     }
 
     [Fact]
     public void AVirtualBoxMixLayerWithNoAudioConfigLetsTheOthersPlay()
     {
-        try
-        {
-            Transform box = OpenVirtualBox("", "\"Sort\":\"MixAudios\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"9998\",\"Volumn\":\"0.5\"}]");
-            AudioSource piano = Wait(() => box.Find("Music/Audio/901")?.GetComponent<AudioSource>());
-            Assert.True(EngineLoop.RunUntil(() => piano.isPlaying));
-        }
-        finally { Server.Boxes.Remove("906"); }
+        Changed(OpenVirtual(), BGM801, MixWithUnknown);
+        AudioSource piano = Wait(() => GameObject.Find("Box")?.transform.Find("Music/Audio/901")?.GetComponent<AudioSource>());
+        Assert.True(EngineLoop.RunUntil(() => piano.isPlaying));
     }
 
     [Theory]

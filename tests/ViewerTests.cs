@@ -236,9 +236,8 @@ public class ViewerTests : EngineTest
     public void AFailedOrUnknownMixTrackStillLetsTheOthersPlay()
     {
         Server.MissingClips.Add("mix_902.wav");
-        Server.Boxes["907"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1002\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
-            + "\"Music\":{\"Sort\":\"MixAudios\",\"BGM\":\"\",\"MixAudios\":[{\"ID\":\"901\",\"Volumn\":\"0.8\"},{\"ID\":\"9997\",\"Volumn\":\"0.5\"},"
-            + "{\"ID\":\"902\",\"Volumn\":\"0.5\"}],\"Record\":\"\"},\"Objects\":[]}";
+        // Box 8 with a mix track between its two that has no audio config.
+        Server.Boxes["907"] = Server.Boxes["8"].Replace("{\"ID\":\"902\"", "{\"ID\":\"9997\",\"Volumn\":\"0.5\"},{\"ID\":\"902\"");
         try
         {
             Open("907,t,c");
@@ -252,10 +251,8 @@ public class ViewerTests : EngineTest
     [Fact]
     public void AnObjectWithNoItemConfigIsSkippedAndTheRestAndTheMusicLoad()
     {
-        Server.Boxes["906"] = "{\"Env\":\"\",\"Platform\":{\"ID\":\"1001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\"},"
-            + "\"Music\":{\"Sort\":\"BGM\",\"BGM\":\"801\",\"MixAudios\":[],\"Record\":\"\"},\"Objects\":["
-            + "{\"ID\":\"9998\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"},"
-            + "{\"ID\":\"3001\",\"Position\":\"(0,0,0)\",\"Rotation\":\"(0,0,0,1)\",\"Scale\":\"(1,1,1)\",\"Color\":\"\"}]}";
+        // Box 7 with its first object, the dancer, made an ID with no item config.
+        Server.Boxes["906"] = Server.Boxes["7"].Replace("\"ID\":\"2001\"", "\"ID\":\"9998\"");
         try
         {
             Open("906,t,c");
