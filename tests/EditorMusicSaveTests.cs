@@ -174,13 +174,20 @@ public class EditorMusicSaveTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => BagData.MyBag.Dict["3001"].Num == 1 && !Loading()));
     }
 
-    [Fact]
-    public void SaveAnswered171ListsTheMissingPartsAndBuySavesAgain()
+    /// <summary>Box 9 (backdrop 6002, not owned) saved with a balance of 20: answered 171, the buy list shows.</summary>
+    static EditorScene SaveBox9()
     {
         Server.SetBalance(EditorScene.Token, 20);
         EditorScene s = Open("9");
         s.UI.Btn_Save();
         Assert.True(Shown(s.BuyList));
+        return s;
+    }
+
+    [Fact]
+    public void SaveAnswered171ListsTheMissingPartsAndBuySavesAgain()
+    {
+        EditorScene s = SaveBox9();
         Assert.Equal(("您的余额:￥20", "应付金额:￥5"), (s.BuyList.balance.text, s.BuyList.totlePrice.text));
         Assert.True(s.BuyList.btn_buy.activeSelf && !s.BuyList.btn_charge.activeSelf);
         Transform row = s.BuyList._View.content.Cast<Transform>().Single();
@@ -198,10 +205,7 @@ public class EditorMusicSaveTests : EngineTest
     [Fact]
     public void ASaveRefusedShowsItsMessageAndAListTheBalanceCannotCoverOffersCharge()
     {
-        Server.SetBalance(EditorScene.Token, 20);
-        EditorScene s = Open("9");
-        s.UI.Btn_Save();
-        Assert.True(Shown(s.BuyList));
+        EditorScene s = SaveBox9();
         // The balance is spent on two carousels before Buy: the second save is refused.
         s.Buy.Show("9", "Carousel", "3002");
         s.Buy.On_Add();
