@@ -151,10 +151,8 @@ public class ScreenLog : MonoBehaviour
 
     // 线程函数 ========================================
     // 打印至屏幕
-    void LogImpl(object _Obj)
+    void LogImpl(LogItemData LogItem)
     {
-        LogItemData LogItem = (LogItemData)_Obj;
-
         // 存储数据
         LogData._Data._iLevelNum[(int)LogItem._Level]++;
         LevelNum(LogItem._Level, LogData._Data._iLevelNum[(int)LogItem._Level]);
