@@ -63,15 +63,15 @@ public class ScreenLog : MonoBehaviour
         LogScrollView.UpdateFunc = UpdateItem;
         // BtnArray layout: 0 clean, 1 collapse, 2 setting, 3 policy, 4 close, and 5 to 8 the level
         // toggles in DebugLogLevel order. The toggles and labels are restored from LogData state.
-        SelectBtn(BtnArray[5], LogData._Data._IsLevelShow[0]);
-        SelectBtn(BtnArray[6], LogData._Data._IsLevelShow[1]);
-        SelectBtn(BtnArray[7], LogData._Data._IsLevelShow[2]);
-        SelectBtn(BtnArray[8], LogData._Data._IsLevelShow[3]);
+        SelectBtn(BtnArray[5], LogData._Data._IsLevelShow[(int)DebugLogLevel.Trace]);
+        SelectBtn(BtnArray[6], LogData._Data._IsLevelShow[(int)DebugLogLevel.Debug]);
+        SelectBtn(BtnArray[7], LogData._Data._IsLevelShow[(int)DebugLogLevel.Info]);
+        SelectBtn(BtnArray[8], LogData._Data._IsLevelShow[(int)DebugLogLevel.Error]);
 
-        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[0]);
-        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[1]);
-        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[2]);
-        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[3]);
+        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[(int)DebugLogLevel.Trace]);
+        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[(int)DebugLogLevel.Debug]);
+        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[(int)DebugLogLevel.Info]);
+        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[(int)DebugLogLevel.Error]);
 
         BtnOpen.onClick.AddListener(() => { OnClickBtnOpen(); });
         BtnArray[0].onClick.AddListener(() => { OnClickBtnClean(); });
@@ -174,10 +174,10 @@ public class ScreenLog : MonoBehaviour
             // everything is re-added in one batch.
             LogScrollView.Clear();
             LogData._Data.m_FilterLists.RemoveRange(0, c_LogNum / 2);
-            LogData._Data._iLevelNum[0] = 0;
-            LogData._Data._iLevelNum[1] = 0;
-            LogData._Data._iLevelNum[2] = 0;
-            LogData._Data._iLevelNum[3] = 0;
+            LogData._Data._iLevelNum[(int)DebugLogLevel.Trace] = 0;
+            LogData._Data._iLevelNum[(int)DebugLogLevel.Debug] = 0;
+            LogData._Data._iLevelNum[(int)DebugLogLevel.Info] = 0;
+            LogData._Data._iLevelNum[(int)DebugLogLevel.Error] = 0;
 
             // 重新统计
             int iCount = LogData._Data.m_FilterLists.Count;
@@ -185,10 +185,10 @@ public class ScreenLog : MonoBehaviour
             {
                 LogData._Data._iLevelNum[(int)LogData._Data.m_FilterLists[i]._Level]++;
             }
-            LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[0]);
-            LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[1]);
-            LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[2]);
-            LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[3]);
+            LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[(int)DebugLogLevel.Trace]);
+            LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[(int)DebugLogLevel.Debug]);
+            LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[(int)DebugLogLevel.Info]);
+            LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[(int)DebugLogLevel.Error]);
 
             LogScrollView.Add(LogData._Data.m_FilterLists.Count);
         }
@@ -257,15 +257,15 @@ public class ScreenLog : MonoBehaviour
 
         LogData._Data.m_ShowLists.Clear();
         LogData._Data.m_FilterLists.Clear();
-        LogData._Data._iLevelNum[0] = 0;
-        LogData._Data._iLevelNum[1] = 0;
-        LogData._Data._iLevelNum[2] = 0;
-        LogData._Data._iLevelNum[3] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Trace] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Debug] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Info] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Error] = 0;
 
-        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[0]);
-        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[1]);
-        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[2]);
-        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[3]);
+        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[(int)DebugLogLevel.Trace]);
+        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[(int)DebugLogLevel.Debug]);
+        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[(int)DebugLogLevel.Info]);
+        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[(int)DebugLogLevel.Error]);
     }
     private void OnClickBtnCollapse() { UnityEngine.Debug.Log("Click BtnCollapse."); }
     private void OnClickBtnSetting() { UnityEngine.Debug.Log("Click BtnSetting."); }
@@ -278,26 +278,26 @@ public class ScreenLog : MonoBehaviour
 
     private void OnClickBtnTrace()  // 选中等级
     {
-        LogData._Data._IsLevelShow[0] = !LogData._Data._IsLevelShow[0];
-        SelectBtn(BtnArray[5], LogData._Data._IsLevelShow[0]);
+        LogData._Data._IsLevelShow[(int)DebugLogLevel.Trace] = !LogData._Data._IsLevelShow[(int)DebugLogLevel.Trace];
+        SelectBtn(BtnArray[5], LogData._Data._IsLevelShow[(int)DebugLogLevel.Trace]);
         FilterList();
     }
     private void OnClickBtnDebug()  // 选中等级
     {
-        LogData._Data._IsLevelShow[1] = !LogData._Data._IsLevelShow[1];
-        SelectBtn(BtnArray[6], LogData._Data._IsLevelShow[1]);
+        LogData._Data._IsLevelShow[(int)DebugLogLevel.Debug] = !LogData._Data._IsLevelShow[(int)DebugLogLevel.Debug];
+        SelectBtn(BtnArray[6], LogData._Data._IsLevelShow[(int)DebugLogLevel.Debug]);
         FilterList();
     }
     private void OnClickBtnInfo()   // 选中等级
     {
-        LogData._Data._IsLevelShow[2] = !LogData._Data._IsLevelShow[2];
-        SelectBtn(BtnArray[7], LogData._Data._IsLevelShow[2]);
+        LogData._Data._IsLevelShow[(int)DebugLogLevel.Info] = !LogData._Data._IsLevelShow[(int)DebugLogLevel.Info];
+        SelectBtn(BtnArray[7], LogData._Data._IsLevelShow[(int)DebugLogLevel.Info]);
         FilterList();
     }
     private void OnClickBtnError()  // 选中等级
     {
-        LogData._Data._IsLevelShow[3] = !LogData._Data._IsLevelShow[3];
-        SelectBtn(BtnArray[8], LogData._Data._IsLevelShow[3]);
+        LogData._Data._IsLevelShow[(int)DebugLogLevel.Error] = !LogData._Data._IsLevelShow[(int)DebugLogLevel.Error];
+        SelectBtn(BtnArray[8], LogData._Data._IsLevelShow[(int)DebugLogLevel.Error]);
         FilterList();
     }
 
@@ -358,10 +358,10 @@ public class ScreenLog : MonoBehaviour
         // the message, tag or time. The entry's level must also be enabled.
         if ("" != StrFilter && !_Log._Log.Contains(StrFilter) && !_Log._Tag.Contains(StrFilter) && !_Log._Time.Contains(StrFilter)) return false;   // 输入框
 
-        if (LogData._Data._IsLevelShow[0] && DebugLogLevel.Trace == _Log._Level) return true;       // 筛选按钮
-        else if (LogData._Data._IsLevelShow[1] && DebugLogLevel.Debug == _Log._Level) return true;
-        else if (LogData._Data._IsLevelShow[2] && DebugLogLevel.Info == _Log._Level) return true;
-        else if (LogData._Data._IsLevelShow[3] && DebugLogLevel.Error == _Log._Level) return true;
+        if (LogData._Data._IsLevelShow[(int)DebugLogLevel.Trace] && DebugLogLevel.Trace == _Log._Level) return true;       // 筛选按钮
+        else if (LogData._Data._IsLevelShow[(int)DebugLogLevel.Debug] && DebugLogLevel.Debug == _Log._Level) return true;
+        else if (LogData._Data._IsLevelShow[(int)DebugLogLevel.Info] && DebugLogLevel.Info == _Log._Level) return true;
+        else if (LogData._Data._IsLevelShow[(int)DebugLogLevel.Error] && DebugLogLevel.Error == _Log._Level) return true;
         return false;
     }
     /// <summary>
@@ -372,10 +372,10 @@ public class ScreenLog : MonoBehaviour
     {
         // 清空数据
         LogScrollView.Clear();
-        LogData._Data._iLevelNum[0] = 0;
-        LogData._Data._iLevelNum[1] = 0;
-        LogData._Data._iLevelNum[2] = 0;
-        LogData._Data._iLevelNum[3] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Trace] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Debug] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Info] = 0;
+        LogData._Data._iLevelNum[(int)DebugLogLevel.Error] = 0;
         LogData._Data.m_FilterLists.Clear();
 
         // 重新过滤
@@ -387,10 +387,10 @@ public class ScreenLog : MonoBehaviour
         }
 
         // 刷新图标数据
-        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[0]);
-        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[1]);
-        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[2]);
-        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[3]);
+        LevelNum(DebugLogLevel.Trace, LogData._Data._iLevelNum[(int)DebugLogLevel.Trace]);
+        LevelNum(DebugLogLevel.Debug, LogData._Data._iLevelNum[(int)DebugLogLevel.Debug]);
+        LevelNum(DebugLogLevel.Info, LogData._Data._iLevelNum[(int)DebugLogLevel.Info]);
+        LevelNum(DebugLogLevel.Error, LogData._Data._iLevelNum[(int)DebugLogLevel.Error]);
 
         LogScrollView.Add(LogData._Data.m_FilterLists.Count);
     }
