@@ -545,7 +545,7 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
 
         string[] s = vecStr.Split(',');
 
-        return new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture)); ;
+        return new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>

@@ -198,7 +198,7 @@ public class ARVituralMusicBoxManager: MonoBehaviour
             {
                 MixAudioItem mixItem = new MixAudioItem();
                 mixItem.ID = jd["Music"]["MixAudios"][i]["ID"].ToString();
-                mixItem.Volumn = jd["Music"]["MixAudios"][i]["Volumn"].ToString(); ;
+                mixItem.Volumn = jd["Music"]["MixAudios"][i]["Volumn"].ToString();
                 music.MixAudios.Add(mixItem);
             }
 

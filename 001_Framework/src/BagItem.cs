@@ -14,7 +14,7 @@ public class BagItem
 
     public BagItem(int num, string itemID, ItemConfig itemConfig, bool leader = false)
     {
-        Num = num; ;
+        Num = num;
         ItemID = itemID;
         Leader = leader;
         ItemConfig = itemConfig;
