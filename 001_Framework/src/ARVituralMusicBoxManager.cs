@@ -418,8 +418,8 @@ public class ARVituralMusicBoxManager: MonoBehaviour
             {
                 GameObject mixAudioGo = new GameObject(audioConfig.ID);
                 AudioUtil tempUtil = mixAudioGo.AddComponent<AudioUtil>();
-                tempUtil.onFinish += new AudioUtil.OnFinishHandler(AuidoOnLoadSuccess);
-                tempUtil.onFailed += new AudioUtil.OnFailedHandler(AuidoOnLoadFailed);
+                tempUtil.onFinish += AuidoOnLoadSuccess;
+                tempUtil.onFailed += AuidoOnLoadFailed;
                 Framework.Single<ItemFactory, Framework.NewCreator<ItemFactory>>.Ins.SetParent(mixAudioGo.transform, "Audio");
                 // If Volumn fails to parse, temp stays 0, so the layer plays silently instead of
                 // throwing.

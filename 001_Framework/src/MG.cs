@@ -8,7 +8,7 @@ public class MG : MonoBehaviour
         //  日志
         DebugEx.Init();
         //  消息
-        UpdateMG.Ins.Add(new UpdateMG.OnUpdate(MsgBus.Update));
+        UpdateMG.Ins.Add(MsgBus.Update);
     }
 
     // Update is called once per frame
@@ -19,5 +19,5 @@ public class MG : MonoBehaviour
     }
 
     void OnDestroy()
-    { UpdateMG.Ins.Del(new UpdateMG.OnUpdate(MsgBus.Update)); }
+    { UpdateMG.Ins.Del(MsgBus.Update); }
 }
