@@ -26,7 +26,7 @@ public class ItemColor : MonoBehaviour
         Renderer[] _Renderers = gameObject.GetComponentsInChildren<Renderer>();
         for (int i = 0; i < _Renderers.Length; i++)
         {
-            ((Renderer)_Renderers[i]).material.SetColor("_Color", _Color);
+            _Renderers[i].material.SetColor("_Color", _Color);
         }
 
         m_Color = _Color;

@@ -70,7 +70,7 @@ public class LoadModelTestMG : MonoBehaviour
 
         if (obj.Status == AsyncOperationStatus.Succeeded)
         {
-            GameObject go = (GameObject)obj.Result;
+            GameObject go = obj.Result;
             string logText = "[ModelShowScene] 加载模型" + obj.DebugName + "成功";
             TraceLog.Instance.Log(logText, LogLevel.Trace);
 

@@ -24,7 +24,7 @@ public class SelectColor : LeanSelectableRendererColor
         Renderer[] _Renderers = transform.GetComponentsInChildren<Renderer>();
         for (int i = 0; i < _Renderers.Length; i++)
         {
-            ((Renderer)_Renderers[i]).material.SetColor("_Color", _Color);
+            _Renderers[i].material.SetColor("_Color", _Color);
         }
     }
 }

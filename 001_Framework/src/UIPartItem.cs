@@ -49,7 +49,7 @@ public class UIPartItem : MonoBehaviour
         ic.LoadIconByUrl(url);
 
         _name.text = _item.ItemConfig.Name;
-        _state.text = _item.Num.ToString() ?? "";
+        _state.text = _item.Num.ToString();
 
         transform.Find("mark_ani").gameObject.SetActive((_item.ItemConfig.AnimMarks[0] == 1));
     }

@@ -23,10 +23,10 @@ namespace Framework
 
             GameObject go = Single<SingleGO, NewCreator<SingleGO>>.Ins.Get(_Name);
             // An existing component is reused, so repeated calls return the same instance.
-            T t = go.GetComponent<T>() as T;
+            T t = go.GetComponent<T>();
             if (null == t)
             {
-                t = go.AddComponent<T>() as T;
+                t = go.AddComponent<T>();
             }
             return t;
         }
