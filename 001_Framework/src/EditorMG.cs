@@ -1062,7 +1062,7 @@ public class EditorMG : MonoBehaviour
         // is cleared too.
         if (_used_Music.Sort != "Record")
         {
-            if (_used_Music.Record.Contains("==!=="))
+            if (_used_Music.Record.Contains(MBUIAudio.RecordPathHeader))
             {
                 _all.Music.Record = "";
             }
