@@ -212,20 +212,20 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
             Plat.Scale = detail["Platform"]["Scale"].ToString();
             m_MBJsonData.Platform = Plat;
 
-            Music m_Music = new Music();
-            m_Music.Sort = detail["Music"]["Sort"].ToString();
-            m_Music.BGM = detail["Music"]["BGM"].ToString();
+            Music music = new Music();
+            music.Sort = detail["Music"]["Sort"].ToString();
+            music.BGM = detail["Music"]["BGM"].ToString();
             for (int i = 0; i < detail["Music"]["MixAudios"].Count; i++)
             {
                 MixAudioItem item = new MixAudioItem();
                 item.ID = detail["Music"]["MixAudios"][i]["ID"].ToString();
                 item.Volumn = detail["Music"]["MixAudios"][i]["Volumn"].ToString();
-                m_Music.MixAudios.Add(item);
+                music.MixAudios.Add(item);
             }
 
-            m_Music.Record = detail["Music"]["Record"].ToString();
+            music.Record = detail["Music"]["Record"].ToString();
 
-            m_MBJsonData.Music = m_Music;
+            m_MBJsonData.Music = music;
 
             for (int i = 0; i < detail["Objects"].Count; i++)
             {
@@ -268,8 +268,8 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         }
         // Parts are only combined after the platform has loaded, since CombineMusicObjects parents
         // them under the factory root and MusicPartLoadFinish reads the platform renderer.
-        var go = Addressables.InstantiateAsync(platConfig.Model);
-        go.Completed += ret =>
+        var handle = Addressables.InstantiateAsync(platConfig.Model);
+        handle.Completed += ret =>
         {
             if (ret.Status == AsyncOperationStatus.Succeeded)
             {
@@ -311,8 +311,8 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
                 musicPartCount++;
                 continue;
             }
-            var go = Addressables.InstantiateAsync(config.Model);
-            go.Completed += ret =>
+            var handle = Addressables.InstantiateAsync(config.Model);
+            handle.Completed += ret =>
             {
                 // Shared counter across all part loads; it is reset only at the start of each
                 // config request, so a retry starts from zero.
@@ -363,14 +363,14 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         float boxY = 0;
         // The box is raised by a tenth of the platform mesh height, matching the 0.1 scale applied
         // to the box below. Example: a platform 2 units tall gives boxY 0.2.
-        var ys = ARMusicBoxItemFactory.Ins.Platform.GetComponent<MeshRenderer>();
-        if (ys == null)
+        var platformRenderer = ARMusicBoxItemFactory.Ins.Platform.GetComponent<MeshRenderer>();
+        if (platformRenderer == null)
         {
-            ys = ARMusicBoxItemFactory.Ins.Platform.GetComponentInChildren<MeshRenderer>(true);
+            platformRenderer = ARMusicBoxItemFactory.Ins.Platform.GetComponentInChildren<MeshRenderer>(true);
         }
-        if (ys != null)
+        if (platformRenderer != null)
         {
-            boxY = ys.bounds.size.y * 0.1f;
+            boxY = platformRenderer.bounds.size.y * 0.1f;
         }
         ARMusicBoxItemFactory.Ins.Box.localPosition = new Vector3(0, boxY, 0);
         ARMusicBoxItemFactory.Ins.Box.localScale = new Vector3(0.1f, 0.1f, 0.1f);
@@ -581,9 +581,9 @@ public class ARShowMusicBoxSceneManager : MonoBehaviour
         // GetComponentsInChildren includes the root, so a renderer on the root is coloured twice.
         // Accessing .material creates a per-renderer material instance.
         var rds = go.GetComponentsInChildren<Renderer>();
-        foreach (var id in rds)
+        foreach (var item in rds)
         {
-            id.material.SetColor("_Color", color);
+            item.material.SetColor("_Color", color);
         }
     }
 

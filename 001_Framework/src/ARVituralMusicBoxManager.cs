@@ -421,10 +421,10 @@ public class ARVituralMusicBoxManager: MonoBehaviour
                 tempUtil.onFinish += AuidoOnLoadSuccess;
                 tempUtil.onFailed += AuidoOnLoadFailed;
                 Framework.Single<ItemFactory, Framework.NewCreator<ItemFactory>>.Ins.SetParent(mixAudioGo.transform, "Audio");
-                // If Volumn fails to parse, temp stays 0, so the layer plays silently instead of
+                // If Volumn fails to parse, volumn stays 0, so the layer plays silently instead of
                 // throwing.
-                float.TryParse(mixAudioItem.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out float temp);
-                tempUtil.LoadAudioByName(audioConfig.FileName, temp, false);
+                float.TryParse(mixAudioItem.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out float volumn);
+                tempUtil.LoadAudioByName(audioConfig.FileName, volumn, false);
                 tempUtil.SetLoop(true);
 
                 mixAudioSource.Add(tempUtil);
@@ -535,8 +535,8 @@ public class ARVituralMusicBoxManager: MonoBehaviour
         }
         ARModel obj = new ARModel();
         // If BoxID is not numeric, id is sent as 0.
-        int.TryParse(GameDataManager.BoxID, out int temp);
-        obj.id = temp;
+        int.TryParse(GameDataManager.BoxID, out int id);
+        obj.id = id;
         obj.imgPath = url;
         obj.imgGrid = "http://cdn.example/video/app/EB6FCCA2-7E82-44dc-AD9F-412F1E41BAE1.png";
         obj.styleName = GameDataManager.BoxShareTitle;

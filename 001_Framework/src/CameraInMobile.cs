@@ -175,14 +175,14 @@ public class CameraInMobile : MonoBehaviour
 		}
 
 		// Long side over short side, so this is never below 1.
-		float _Pff = m_Cam.aspect > 1 ? m_Cam.aspect : 1 / m_Cam.aspect;
+		float _ScreenRate = m_Cam.aspect > 1 ? m_Cam.aspect : 1 / m_Cam.aspect;
 		// Tangent of half the vertical field of view. At 60 degrees it is about 0.577, so the view
 		// is about 577 units high at distance 500.
 		float _HalfFov = Mathf.Tan(m_Cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
 		float _PanelHor = c_HorizontalLength * _HalfFov * 2;
 		// The width covers both the screen shape and the texture shape. The height follows from
 		// the width to keep the texture ratio.
-		float _PanelWidth = Mathf.Max(_PanelHor * _Pff, _PanelHor * m_WHRate);
+		float _PanelWidth = Mathf.Max(_PanelHor * _ScreenRate, _PanelHor * m_WHRate);
 		_PanelHor = _PanelWidth / m_WHRate;
 		// The plane primitive is 10 units across, hence the division by 10. On iPhone, z is
 		// negated to flip the image along z.

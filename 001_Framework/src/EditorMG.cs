@@ -66,10 +66,10 @@ public class EditorMG : MonoBehaviour
                 {
                     _Selectable.Deselect();
                 }
-                PartItem _PreItem = trans.gameObject.GetComponent<PartItem>();
-                if (_PreItem != null)
+                PartItem _PartItem = trans.gameObject.GetComponent<PartItem>();
+                if (_PartItem != null)
                 {
-                    _PreItem.OnClick();
+                    _PartItem.OnClick();
                 }
             }
             return;
@@ -888,21 +888,21 @@ public class EditorMG : MonoBehaviour
             // skipped.
             if (m_MBJsonData.Env.Length >= 1)
             {
-                var handleResult = Single<Controller, NewCreator<Controller>>.Ins.ItemConfigCtl.GetConfigByID(m_MBJsonData.Env);
-                if (handleResult != null)
+                var _Env_Config = Single<Controller, NewCreator<Controller>>.Ins.ItemConfigCtl.GetConfigByID(m_MBJsonData.Env);
+                if (_Env_Config != null)
                 {
                     // The backdrop loads asynchronously. _used_Env and _used_Env_Obj are only
                     // assigned once the instance exists, so CreatePart can later release the right
                     // object.
-                    Addressables.InstantiateAsync(handleResult.Model).Completed += (AsyncOperationHandle<GameObject> ret) =>
+                    Addressables.InstantiateAsync(_Env_Config.Model).Completed += (AsyncOperationHandle<GameObject> ret) =>
                     {
                         if (ret.Status == AsyncOperationStatus.Succeeded)
                         {
                             GameObject env_get = ret.Result;
                             env_get.name = m_MBJsonData.Env;
-                            ItemFactory.Ins.SetParent(env_get.transform, handleResult.Sort);
+                            ItemFactory.Ins.SetParent(env_get.transform, _Env_Config.Sort);
                             env_get.AddComponent<SkyBoxUtil>();
-                            _used_Env = handleResult;
+                            _used_Env = _Env_Config;
                             _used_Env_Obj = env_get;
                         }
                         else

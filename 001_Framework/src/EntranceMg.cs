@@ -10,9 +10,9 @@ public class EntranceMg : MonoBehaviour
         DataAnalysis.Init();
         TraceLog.Init();
 
-        GameObject A = new GameObject();
-        A.name = "MG";
-        A.AddComponent<NativeBridge>();
+        GameObject go = new GameObject();
+        go.name = "MG";
+        go.AddComponent<NativeBridge>();
 
         SceneMG.Init();
         if (AppConst.IsDemo)

@@ -204,8 +204,8 @@ public class MBUIMG : MonoBehaviour
     /// </summary>
     private void UpdateUI()
     {
-        int gummy, state;
-        EditorMG.Self.GetSceneInfo(out gummy, out state);
+        int doll, part;
+        EditorMG.Self.GetSceneInfo(out doll, out part);
     }
 
     private void CloseAll()

@@ -14,9 +14,9 @@ public class ModelShowFinger : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var t = gameObject.AddComponent<CustomPitchScale>();
-        t.Use.IgnoreStartedOverGui = false;
-        t.LimitSize = true;
+        var pitchScale = gameObject.AddComponent<CustomPitchScale>();
+        pitchScale.Use.IgnoreStartedOverGui = false;
+        pitchScale.LimitSize = true;
         // The bounds centre of the first child MeshRenderer is the pivot for finger rotation, so
         // the model needs one.
         modelMesh = gameObject.GetComponentInChildren<MeshRenderer>();

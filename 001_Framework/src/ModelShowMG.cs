@@ -37,10 +37,10 @@ public class ModelShowMG : MonoBehaviour
     {
         NativeBridge.HideLoading();
         loadingPrefab.SetActive(true);
-        var dragIconComp = bgRawImage.gameObject.AddComponent<IconCtrl>();
+        var iconCtrl = bgRawImage.gameObject.AddComponent<IconCtrl>();
         // Example: name "abc" gives ModelBgUrlPre + "abc.png".
         string iconUrl = AppConst.ModelBgUrlPre + ShowModelName + ".png";
-        dragIconComp.LoadIconByUrl(iconUrl);
+        iconCtrl.LoadIconByUrl(iconUrl);
         LoadModel(ShowModelName);
         CheckGuide();
     }
@@ -49,9 +49,9 @@ public class ModelShowMG : MonoBehaviour
     {
         if (!GameDataManager.IsGuideFinish())
         {
-            var temp = Object.Instantiate(Resources.Load("Prefabs/guide") as GameObject);
+            var guide = Object.Instantiate(Resources.Load("Prefabs/guide") as GameObject);
             var canvas = GameObject.Find("Canvas");
-            temp.transform.SetParent(canvas.transform, false);
+            guide.transform.SetParent(canvas.transform, false);
         }
     }
 

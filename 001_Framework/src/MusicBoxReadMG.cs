@@ -487,8 +487,8 @@ public class MusicBoxReadMG : MonoBehaviour
 
         for (int i = 0; i < m_MBJsonData.Music.MixAudios.Count; i++)
         {
-            var audioConfig = m_MBJsonData.Music.MixAudios[i];
-            AudioConfig mixAudioConfig = Single<Controller, NewCreator<Controller>>.Ins.AudioConfigCtl.GetConfigByID(audioConfig.ID);
+            var mixAudioItem = m_MBJsonData.Music.MixAudios[i];
+            AudioConfig mixAudioConfig = Single<Controller, NewCreator<Controller>>.Ins.AudioConfigCtl.GetConfigByID(mixAudioItem.ID);
             if (mixAudioConfig != null)
             {
                 GameObject mixAudioGo = new GameObject(mixAudioConfig.ID);
@@ -500,7 +500,7 @@ public class MusicBoxReadMG : MonoBehaviour
                 float volumn;
                 // If Volumn does not parse, volumn is 0, so that track loads silent instead of
                 // failing.
-                float.TryParse(audioConfig.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out volumn);
+                float.TryParse(mixAudioItem.Volumn, NumberStyles.Float, CultureInfo.InvariantCulture, out volumn);
                 // The last argument differs from the BGM and Record calls (false here, true
                 // there). Playback waits until every track has loaded, via the onFinish and
                 // onFailed callbacks.

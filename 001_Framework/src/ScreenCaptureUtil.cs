@@ -51,8 +51,8 @@ public class ScreenCaptureUtil : MonoBehaviour
         // 621355968000000000 is the tick count of the Unix epoch, so this gives Unix seconds; two
         // captures in the same second get the same name and the later overwrites the earlier.
         System.TimeSpan ts1 = new System.TimeSpan(DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L);
-        long xvid = (Int64)ts1.TotalSeconds;
-        var path = Application.persistentDataPath + "/screen/" + xvid.ToString() + ".png";
+        long unixSeconds = (Int64)ts1.TotalSeconds;
+        var path = Application.persistentDataPath + "/screen/" + unixSeconds.ToString() + ".png";
 
         // Null input logs, removes any file with this second's name and returns empty.
         if (bytes == null)
